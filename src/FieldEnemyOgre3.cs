@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Ogre variant that changes only the reported enemy type.
+/// </summary>
+public class FieldEnemyOgre3 : FieldEnemyOgre
+{
+    // Unity Methods
+    
+    public override EnemyType EnemyType_ { get { return EnemyType.Ogre3; } }
+}
