@@ -379,7 +379,7 @@ public class ClawGameManager : MonoBehaviour
 			// and currentStage_ stays Undefined if no name matches.
 			currentScene_		= Application.loadedLevelName;
 
-			for( int i = 0; i < (int) ClawStage.StageType.Stages; ++i )
+			for( int i = 0; i < (int) ClawStage.StageType.StageTypes; ++i )
 			{
 				if( ClawStage.StageTypeData_[i].sceneName_ == currentScene_ )
 				{

@@ -7,6 +7,8 @@ using System.Collections.Generic;
 public class ClawOrder {
 	#region //Number definitions
 	public const int MaxOrderLength_ = 5;
+	public const int NumEnemyElems_ = 5;
+	public const int NumArrowElems_ = 4;
 	private const int OrderLengthForRegularStages_ = 3;
 	private const int OrderLengthForOrderStages_ = 5;
 	#endregion //Number definitions

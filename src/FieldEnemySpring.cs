@@ -670,7 +670,7 @@ public class FieldEnemySpring : FieldEnemyBase
     {
         // With the early return and nothing after it, this override does no ground recovery at
         // all.
-        if(grabLockStatus_ != GrabLockStatus.NotLocked || !AboveGround_)
+        if(grabLockStatus_ != GrabLockStatus.Ungrabbed || !AboveGround_)
         {
             return;
         }

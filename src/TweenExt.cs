@@ -123,7 +123,7 @@ public static class TweenExt
     /// </summary>
     /// <param name="val">Value t e [0,1]</param>
     /// <param name="steeperCurves">Boolean (true = accelerating in met and decelerating in second half)</param>
-    public static float EaseInOut(float val, bool steeperCurves = false)
+    public static float EaseInOut(this float val, bool steeperCurves = false)
     {
         // Subtracting sin(2πt)/2π keeps 0 and 1 fixed and gives zero slope at both ends; at t =
         // 0.5 the result is 0.5.
@@ -144,7 +144,7 @@ public static class TweenExt
     /// Smoothstep.
     /// </summary>
     /// <param name="val">Value.</param>
-    public static float SmoothStep( float val ){
+    public static float SmoothStep( this float val ){
 		// Gives 0 at 0, 1 at 1 and zero slope at both ends; at 0.5 it gives 0.5.
 		return val * val * (3.0f - 2.0f * val);
 	}
@@ -230,7 +230,7 @@ public static class TweenExt
 		return postFix * Mathf.Sin( (t*d-s)*(2*Mathf.PI)/p )*0.5f + c + b;
 	}
 	
-	public static float EaseInCubic (float t, float b=0f, float c=1f, float d=1f) {
+	public static float EaseInCubic (this float t, float b=0f, float c=1f, float d=1f) {
         float a = c;
         return a*(t/=d)*t*t + b;
 	}

@@ -1,0 +1,50 @@
+// Test helper: a play session booted as the start boots it, and the player's inputs.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior( DisableTestParallelization = true )]
+
+public static class Play
+{
+	public static string Scenes { get { return Path.Combine( AppContext.BaseDirectory, "Scenes" ); } }
+
+	/// <summary>A new play session on its own data folder (or on the given one, to restart).</summary>
+	public static string Session( string data = null )
+	{
+		data = data ?? Path.Combine( Path.GetTempPath(), "claw-test-" + Guid.NewGuid().ToString( "N" ) );
+		Directory.CreateDirectory( data );
+		EngineLoop.NewSession( data, Scenes );
+		return data;
+	}
+
+	/// <summary>Creates what the menu boot scene holds and runs its first frame.</summary>
+	public static ClawGameManager Boot()
+	{
+		GameObject manager = new GameObject( "GameManager" );
+		manager.SetActive( false );
+		manager.tag = "GameManager";
+		ClawGameManager gameManager = manager.AddComponent<ClawGameManager>();
+		gameManager.MenuSpecialCase_ = true;
+		manager.SetActive( true );
+		EngineLoop.Step();
+		return gameManager;
+	}
+
+	public static GameObject Find( string path )
+	{
+		GameObject found = GameObject.Find( path );
+		Assert.True( null != found, "no active object at " + path );
+		return found;
+	}
+
+	public static void Tap( string path, float thenWait = 0f )
+	{
+		UICamera.Tap( Find( path ) );
+		EngineLoop.Step();
+		EngineLoop.Run( thenWait );
+	}
+
+	public static string Text( string path ) { return Find( path ).GetComponent<UILabel>().text; }
+}
