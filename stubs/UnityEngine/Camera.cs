@@ -10,7 +10,7 @@ namespace UnityEngine
 		public float fieldOfView { get; set; } = 60f;
 		public Rect rect { get; set; } = new Rect( 0f, 0f, 1f, 1f );
 
-		// The first camera on an active object tagged "MainCamera".
+		// The first enabled camera on an active object tagged "MainCamera".
 		public static Camera main
 		{
 			get
@@ -18,7 +18,7 @@ namespace UnityEngine
 				foreach( GameObject go in GameObject.FindGameObjectsWithTag( "MainCamera" ) )
 				{
 					Camera cam = go.GetComponent<Camera>();
-					if( cam != null )
+					if( cam != null && cam.enabled )
 					{
 						return cam;
 					}

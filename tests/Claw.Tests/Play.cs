@@ -1,5 +1,6 @@
 // Test helper: a play session booted as the start boots it, and the player's inputs.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -10,11 +11,16 @@ public static class Play
 {
 	public static string Scenes { get { return Path.Combine( AppContext.BaseDirectory, "Scenes" ); } }
 
+	/// <summary>Every line the session logged (Debug.Log, errors and exceptions).</summary>
+	public static List<string> Log = new List<string>();
+
 	/// <summary>A new play session on its own data folder (or on the given one, to restart).</summary>
 	public static string Session( string data = null )
 	{
 		data = data ?? Path.Combine( Path.GetTempPath(), "claw-test-" + Guid.NewGuid().ToString( "N" ) );
 		Directory.CreateDirectory( data );
+		Log = new List<string>();
+		EngineLoop.Log = Log.Add;
 		EngineLoop.NewSession( data, Scenes );
 		return data;
 	}
