@@ -199,6 +199,7 @@ public abstract class BossBase : MonoBehaviour
 	public void Reset()
 	{
 		ResetAttack();
+		OverrideReset();
 	}
 
 	protected void ResetAttack()
@@ -211,7 +212,10 @@ public abstract class BossBase : MonoBehaviour
 
 	protected void SetBackgroundColor(Color bgColor)
 	{
-
+		foreach (MeshRenderer backgroundImage in backgroundImages_)
+		{
+			backgroundImage.material.color = bgColor;
+		}
 	}
 	
 	protected void SetupChargeParticles()

@@ -527,6 +527,15 @@ public class ClawGameManager : MonoBehaviour
 
 	protected void CreateNonArrayPersistentGameObjects()
 	{
+		if( ClawDebug.EnableDebugMenu_ && !destroyedDebugManager_ )
+		{
+			if( null == debugManager_ )
+			{
+				debugManager_ = new GameObject( "ClawDebug" ).AddComponent<ClawDebug>();
+				debugManager_.transform.parent = transform;
+			}
+			debugManager_.Init( gameMain_, uiController_, menuController_, screenTransitionManager_ );
+		}
 	}
 
 	public void LoadStage( ClawStage.StageType stage, bool finishTransitionOnLoadCompletion = false, bool restart = false )

@@ -1558,7 +1558,7 @@ public class ClawMenuController : MonoBehaviour {
 		Undefined,
 	};
 
-	protected enum SwitchingFaceState
+	public enum SwitchingFaceState
 	{
 		PreSwitchWaiting,
 		JawsClosing,

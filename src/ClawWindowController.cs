@@ -594,9 +594,29 @@ public class ClawWindowController : MonoBehaviour {
 		for (int i = 0; i < GameOverCountdownCount_; ++i) {
 			gameOverCountdownSprites_[i].gameObject.SetActive(false);
 		}
+		gameOverCountdownTimer_ = 0.0f;
+		gameOverLoopCounter_ = GameOverCountdownCount_;
 	}
 	
+	/// <summary>
+	/// gameOverLoopCounter_ is the shown number plus one, and 0 before the first countdown. Runs on
+	/// RealTime because the game is paused. The count stops on 0, which stays shown.
+	/// </summary>
 	protected void UpdateGameOverCountdown() {
+		if (0 == gameOverLoopCounter_) {
+			return;
+		}
+		gameOverCountdownTimer_ += RealTime.deltaTime;
+		if (gameOverCountdownTimer_ >= GameOverCountdownNumberDuration_ && gameOverLoopCounter_ > 1) {
+			gameOverCountdownTimer_ -= GameOverCountdownNumberDuration_;
+			gameOverCountdownSprites_[gameOverLoopCounter_ - 1].gameObject.SetActive(false);
+			--gameOverLoopCounter_;
+		}
+		int number = gameOverLoopCounter_ - 1;
+		float numberT = gameOverCountdownTimer_ / GameOverCountdownNumberDuration_;
+		gameOverCountdownSprites_[number].gameObject.SetActive(true);
+		gameOverCountdownSprites_[number].transform.localScale = Vector3.Lerp(GameOverCountdownSpriteStartScale_, GameOverCountdownSpriteNormalScale_, numberT / GameOverCountdownNumberBringInProportion_);
+		gameOverCountdownPanels_[number].alpha = (0 == number) ? 1.0f : Mathf.Clamp01((1.0f - numberT) / GameOverCountdownNumberFadeOutProportion_);
 	}
 	
 	protected void RefreshTutorial() {

@@ -240,6 +240,8 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 	
 	protected bool alertedEnemyDestroyed_ = false;
 	
+	protected EnemyIndicatorIcon indicatorIcon_;
+	
 	protected float headBackXDegrees_ = NormalHeadBackXDegrees_;
 	
 	protected SimpleShadow shadowHead_;
@@ -862,6 +864,7 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 		if(!Dying_ && !Respawning_) {
 			FixedUpdateGroundRecoveryState();
 			OverrideFixedUpdate();
+			FixedUpdateFallHelp();
 		}
 		
 		FixedUpdateRepulsorCoolingDown();
@@ -1892,6 +1895,10 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 	
 	#region Indicator Icon
 	protected void CheckInIndicatorIcon() {
+		if(null != indicatorIcon_) {
+			gameMain_.EnemyIndicatorIconPool_.CheckInIcon(indicatorIcon_);
+			indicatorIcon_ = null;
+		}
 	}
 	
 	protected bool BaseIndicatorIconShownCondition() {
@@ -1907,9 +1914,23 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 	}
 	
 	protected void RefreshIndicatorIconScoreValue(int scoreValue) {
+		if(null != indicatorIcon_) {
+			indicatorIcon_.ScoreValue_ = scoreValue;
+		}
 	}
 	
+	// One icon per enemy, checked out the first time it is to be shown and kept (scaled in and
+	// out by Shown_) until the enemy goes back to its pool.
 	protected void SetIndicatorIconShown(bool shown) {
+		if(shown && null == indicatorIcon_) {
+			indicatorIcon_ = gameMain_.EnemyIndicatorIconPool_.CheckOutIcon();
+			if(null != indicatorIcon_) {
+				indicatorIcon_.SetEnemyData(transform, IndicatorIconInitialScoreValue_);
+			}
+		}
+		if(null != indicatorIcon_) {
+			indicatorIcon_.Shown_ = shown;
+		}
 	}
 	public static string GetUIIconNameForEnemyType(EnemyType enemyType) {
 		switch(enemyType) {

@@ -9,19 +9,8 @@ using System.Reflection;
 /// </summary>
 public class ScreenTransitionManager : MonoBehaviour
 {
-	protected enum SwitchingFaceState
-	{
-		PreSwitchWaiting,
-		JawsClosing,
-		ClosedWaiting,
-		JawsOpening,
-		PostSwitchWaiting,
-		SwitchingFaceStates,
-		Undefined,
-	};
-
 	/// <summary>
-	/// Indexed by SwitchingFaceState. The callback delays are added to ClosedWaiting and
+	/// Indexed by ClawMenuController.SwitchingFaceState. The callback delays are added to ClosedWaiting and
 	/// PostSwitchWaiting.
 	/// </summary>
 	protected static readonly float[] SwitchingFaceStateDuration_ = new float[] { 0.1f, 0.25f, 0.1f, 0.25f, 0.1f };
@@ -29,7 +18,7 @@ public class ScreenTransitionManager : MonoBehaviour
 	protected static ScreenTransitionManager instance_ = null;
 	public static ScreenTransitionManager Instance_ { get { return instance_; } }
 
-	protected SwitchingFaceState switchingFaceState_ = SwitchingFaceState.Undefined;
+	protected ClawMenuController.SwitchingFaceState switchingFaceState_ = ClawMenuController.SwitchingFaceState.Undefined;
 	protected float switchingFaceTimer_;
 	/// <summary>
 	/// 0 open, 1 fully covered.
@@ -71,7 +60,7 @@ public class ScreenTransitionManager : MonoBehaviour
 		onCompletionCallbackMethod_ = string.Empty;
 		onCompletionCallbackDelay_ = 0.0f;
 
-		SetSwitchingFaceState( SwitchingFaceState.PreSwitchWaiting );
+		SetSwitchingFaceState( ClawMenuController.SwitchingFaceState.PreSwitchWaiting );
 	}
 
 	/// <summary>
@@ -86,7 +75,7 @@ public class ScreenTransitionManager : MonoBehaviour
 
 	void Update()
 	{
-		if( SwitchingFaceState.Undefined == switchingFaceState_ )
+		if( ClawMenuController.SwitchingFaceState.Undefined == switchingFaceState_ )
 		{
 			return;
 		}
@@ -97,47 +86,47 @@ public class ScreenTransitionManager : MonoBehaviour
 
 		switch( switchingFaceState_ )
 		{
-			case SwitchingFaceState.PreSwitchWaiting:
+			case ClawMenuController.SwitchingFaceState.PreSwitchWaiting:
 				if( switchingFaceTimer_ >= duration )
 				{
-					SetSwitchingFaceState( SwitchingFaceState.JawsClosing );
+					SetSwitchingFaceState( ClawMenuController.SwitchingFaceState.JawsClosing );
 				}
 				break;
 
-			case SwitchingFaceState.JawsClosing:
+			case ClawMenuController.SwitchingFaceState.JawsClosing:
 				jawsClosedT_ = Mathf.Clamp01( jawsClosedT_ + deltaTime / duration );
 				if( jawsClosedT_ >= 1.0f )
 				{
-					SetSwitchingFaceState( SwitchingFaceState.ClosedWaiting );
+					SetSwitchingFaceState( ClawMenuController.SwitchingFaceState.ClosedWaiting );
 				}
 				break;
 
-			case SwitchingFaceState.ClosedWaiting:
+			case ClawMenuController.SwitchingFaceState.ClosedWaiting:
 				if( !calledOnCovered_ && switchingFaceTimer_ >= onCoveredCallbackDelay_ )
 				{
 					// Marked before the call; a callback that starts a new transition leaves this state.
 					calledOnCovered_ = true;
 					CallBack( onCoveredCallbackScript_, onCoveredCallbackMethod_ );
-					if( SwitchingFaceState.ClosedWaiting != switchingFaceState_ )
+					if( ClawMenuController.SwitchingFaceState.ClosedWaiting != switchingFaceState_ )
 					{
 						break;
 					}
 				}
 				if( calledOnCovered_ && switchingFaceTimer_ >= onCoveredCallbackDelay_ + duration )
 				{
-					SetSwitchingFaceState( SwitchingFaceState.JawsOpening );
+					SetSwitchingFaceState( ClawMenuController.SwitchingFaceState.JawsOpening );
 				}
 				break;
 
-			case SwitchingFaceState.JawsOpening:
+			case ClawMenuController.SwitchingFaceState.JawsOpening:
 				jawsClosedT_ = Mathf.Clamp01( jawsClosedT_ - deltaTime / duration );
 				if( jawsClosedT_ <= 0.0f )
 				{
-					SetSwitchingFaceState( SwitchingFaceState.PostSwitchWaiting );
+					SetSwitchingFaceState( ClawMenuController.SwitchingFaceState.PostSwitchWaiting );
 				}
 				break;
 
-			case SwitchingFaceState.PostSwitchWaiting:
+			case ClawMenuController.SwitchingFaceState.PostSwitchWaiting:
 				if( switchingFaceTimer_ >= duration + onCompletionCallbackDelay_ )
 				{
 					MonoBehaviour script = onCompletionCallbackScript_;
@@ -146,14 +135,14 @@ public class ScreenTransitionManager : MonoBehaviour
 					onCompletionCallbackMethod_ = string.Empty;
 
 					// Finished before the call, so the callback may start the next transition.
-					SetSwitchingFaceState( SwitchingFaceState.Undefined );
+					SetSwitchingFaceState( ClawMenuController.SwitchingFaceState.Undefined );
 					CallBack( script, method );
 				}
 				break;
 		}
 	}
 
-	protected void SetSwitchingFaceState( SwitchingFaceState state )
+	protected void SetSwitchingFaceState( ClawMenuController.SwitchingFaceState state )
 	{
 		switchingFaceState_ = state;
 		switchingFaceTimer_ = 0.0f;

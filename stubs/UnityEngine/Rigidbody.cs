@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine: Rigidbody (holds the values the game sets and reads; there is no
 // physics simulation, so forces move nothing and a body at rest is asleep).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public class Rigidbody : Component
@@ -14,13 +16,18 @@ namespace UnityEngine
 		public Quaternion inertiaTensorRotation { get; set; } = Quaternion.identity;
 		public RigidbodyConstraints constraints { get; set; }
 
-		// No simulation: the force is not applied.
+		// Test-readable record: every force added, in order.
+		public List<Vector3> addedForces = new List<Vector3>();
+
+		// No simulation: the force is only recorded, not applied.
 		public void AddForce( Vector3 force )
 		{
+			addedForces.Add( force );
 		}
 
 		public void AddForce( Vector3 force, ForceMode mode )
 		{
+			addedForces.Add( force );
 		}
 
 		public void MoveRotation( Quaternion rot )

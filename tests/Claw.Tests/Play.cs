@@ -38,6 +38,16 @@ public static class Play
 		return gameManager;
 	}
 
+	/// <summary>A new session booted on a new save that the given edits changed first, as an earlier run would have.</summary>
+	public static ClawGameManager BootOnSave( Action edit )
+	{
+		Session();
+		ClawSaveManager.CreateSaveData();
+		edit();
+		ClawSaveManager.Flush();
+		return Boot();
+	}
+
 	public static GameObject Find( string path )
 	{
 		GameObject found = GameObject.Find( path );
