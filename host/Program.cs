@@ -69,13 +69,25 @@ public static class Program
 		return 0;
 	}
 
+	/// <summary>
+	/// The active object whose hierarchy path ends with the given path, e.g.
+	/// GameMenu/Top/1_Title/Button(Start); of pooled objects with one name, an active one.
+	/// </summary>
 	static GameObject Find( string path )
 	{
-		GameObject found = GameObject.Find( path );
+		string[] names = path.Split( '/' );
 
-		if( null == found ) { throw new ArgumentException( "no active object at " + path ); }
+		foreach( Transform t in UnityEngine.Object.FindObjectsOfType( typeof( Transform ) ) )
+		{
+			Transform at = t;
+			int i = names.Length - 1;
 
-		return found;
+			while( i >= 0 && null != at && at.name == names[i] ) { at = at.parent; --i; }
+
+			if( i < 0 && t.gameObject.activeInHierarchy ) { return t.gameObject; }
+		}
+
+		throw new ArgumentException( "no active object at " + path );
 	}
 
 	static string PathOf( Transform t )

@@ -74,6 +74,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			Random.Reset( 0 );
+			GUILayout.Reset();
 			PersistentDataPath = persistentDataPath;
 			ScenesFolder = scenesFolder;
 			ResetAssets();

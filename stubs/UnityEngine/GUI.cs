@@ -41,6 +41,11 @@ namespace UnityEngine
 			clicks.Add( text );
 		}
 
+		internal static void Reset()
+		{
+			clicks.Clear();
+		}
+
 		public static bool Button( string text, params GUILayoutOption[] options )
 		{
 			return clicks.Remove( text );

@@ -19,15 +19,9 @@ public class EnemyTests
 			ClawSaveManager.SetSaveableType( Save.UnlockedStage, true, 0, true );
 			ClawSaveManager.SetSaveableType( Save.ExperiencedForcedTutorial, true );
 			ClawSaveManager.SetSaveableType( Save.ExperiencedFirstBossTutorial, true );
+			LoginBonus.AddTodaysLoginBonusToRecord();
 		} );
-		Play.Tap( "GameMenu/Top/1_Title/Button(Start)", 1f );
-		Play.Tap( "GameWindow/Top/12 Login/Button(OK)", 1f );
-		for( int w = 1; w < world; w++ )
-		{
-			Play.Tap( "GameMenu/Top/5_Stage/Button(Right)/Container/Button", 1f );
-		}
-		Play.Tap( "GameMenu/Top/5_Stage/World" + world + "/Stage" + stage, 1f );
-		Play.Tap( "GameWindow/Top/2 Stage Select/Button(START)" );
+		Play.ToStage( "World" + world + "/Stage" + stage, 0f );
 		for( int i = 0; i < 300 && !( null != ClawGameMain.Instance_ && ClawGameMain.Instance_.GamePlayable_ ); i++ )
 		{
 			EngineLoop.Step();

@@ -32,9 +32,7 @@ public class MenuTests
 	static void ClearStage1_1()
 	{
 		Play.BootOnSave( () => { LoginBonus.AddTodaysLoginBonusToRecord(); ClawSaveManager.SetSaveableType( Save.ExperiencedForcedTutorial, true ); } );
-		Play.Tap( Title + "Button(Start)", 2f );
-		Play.Tap( Select + "World1/Stage1", 0.5f );
-		Play.Tap( Win + "2 Stage Select/Button(START)", 6f );
+		Play.ToStage( "World1/Stage1", 6f );
 		EngineLoop.PressKey( KeyCode.F5 );
 		EngineLoop.Run( 8f );
 	}

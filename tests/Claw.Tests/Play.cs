@@ -62,5 +62,18 @@ public static class Play
 		EngineLoop.Run( thenWait );
 	}
 
+	/// <summary>
+	/// From the title through stage select (panning to the stage's world) to the stage button,
+	/// e.g. "World2/Stage4", and its START, then the given game time.
+	/// </summary>
+	public static ClawGameMain ToStage( string stage, float thenWait )
+	{
+		Tap( "GameMenu/Top/1_Title/Button(Start)", 2f );
+		for( int world = 1; world < stage[5] - '0'; ++world ) { Tap( "GameMenu/Top/5_Stage/Button(Right)/Container/Button", 1f ); }
+		Tap( "GameMenu/Top/5_Stage/" + stage, 0.5f );
+		Tap( "GameWindow/Top/2 Stage Select/Button(START)", thenWait );
+		return ClawGameMain.Instance_;
+	}
+
 	public static string Text( string path ) { return Find( path ).GetComponent<UILabel>().text; }
 }

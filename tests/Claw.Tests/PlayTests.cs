@@ -23,10 +23,7 @@ public class PlayTests
 			LoginBonus.AddTodaysLoginBonusToRecord();
 			edit?.Invoke();
 		} );
-		Play.Tap( "GameMenu/Top/1_Title/Button(Start)", 2f );
-		Play.Tap( "GameMenu/Top/5_Stage/" + stage, 0.5f );
-		Play.Tap( Win + "2 Stage Select/Button(START)", wait );
-		return ClawGameMain.Instance_;
+		return Play.ToStage( stage, wait );
 	}
 
 	static void Hold( string direction, float seconds )

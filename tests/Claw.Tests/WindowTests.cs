@@ -28,11 +28,9 @@ public class WindowTests
 		Play.Tap( "GameMenu/Top/1_Title/Button(Start)", 2f );
 	}
 
-	static void ToStage( string stage = Stage1 )
+	static void ToStage( string stage = "World1/Stage1" )
 	{
-		ToStageSelect();
-		Play.Tap( stage, 0.5f );
-		Play.Tap( Win + "2 Stage Select/Button(START)", Load );
+		Play.ToStage( stage, Load );
 	}
 
 	// Whether the window (or this page of it) is up.
@@ -347,7 +345,7 @@ public class WindowTests
 	public void FirstBossTutorialShowsOnStage1_4AndIsSaved()
 	{
 		Boot();
-		ToStage( "GameMenu/Top/5_Stage/World1/Stage4" );
+		ToStage( "World1/Stage4" );
 		Assert.Equal( ClawStage.StageType.M1_4, ClawGameManager.Instance_.CurrentStage_ );
 		Play.Tap( Win + "16 Obstructive attack/Button(OK)", 0.5f );
 		Assert.True( (bool) ClawSaveManager.GetSaveableType( Save.ExperiencedFirstBossTutorial ) );
