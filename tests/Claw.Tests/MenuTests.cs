@@ -47,6 +47,7 @@ public class MenuTests
 		Play.Find( Title + "Title" );
 		Assert.False( Shown( Title + "Title(JP)" ) );
 		Assert.True( MenuMusicPlaying() );
+		Assert.DoesNotContain( Play.Log, l => l.StartsWith( "Exception" ) );
 		ClawSaveManager.SetSaveableType( Save.Language, (int) ClawGameManager.Language.Japanese );
 		ClawSaveManager.SetSaveableType( Save.OptionMusicOn, false );
 		ClawSaveManager.SetSaveableType( Save.OptionSoundEffectsOn, false );

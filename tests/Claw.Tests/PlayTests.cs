@@ -119,6 +119,7 @@ public class PlayTests
 		Assert.Contains( SoundManager.Instance.GetComponentsInChildren<AudioSource>(), a => a.isPlaying && null != a.clip && a.clip.name == "BGM_Game" );
 		Hold( "Left", 0.5f );
 		Assert.Equal( -2f, claw.transform.position.x, 2 );
+		Assert.DoesNotContain( Play.Log, l => l.StartsWith( "Exception" ) );
 	}
 
 	[Fact]
