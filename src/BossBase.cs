@@ -271,7 +271,10 @@ public abstract class BossBase : MonoBehaviour
 			{
 				for (int i = 0; i < numFXRoots; ++i)
 				{
-					chargeFXRootParent_[i].Active_ = show;
+					if (null != chargeFXRootParent_[i])
+					{
+						chargeFXRootParent_[i].Active_ = show;
+					}
 				}
 			}
 		}

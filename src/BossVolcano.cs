@@ -103,7 +103,7 @@ public class BossVolcano : BossBase
 		while (findMin)
 		{
 			++mult;
-			if (-mult * DistanceBetweenRocks_ < worldMaxY)
+			if (-mult * DistanceBetweenRocks_ < -worldMaxY)
 			{
 				findMin = false;
 			}

@@ -552,8 +552,8 @@ public class ClawGameManager : MonoBehaviour
 
 	protected void LoadScene( string sceneName, bool finishTransitionOnLoadCompletion )
 	{
-		// A load already waiting for its reinit frame is ignored, so loads never overlap.
-		if( reinitFrame_ ) { return; }
+		// A load still under way or waiting for its reinit frame is ignored, so loads never overlap.
+		if( reinitFrame_ || null != loadingAsyncOperation_ || ( null != unloadingAsyncOperation_ && !completedUnloadingAsync_ ) ) { return; }
 
 		string levelName = sceneName;
 		DestroySceneData();

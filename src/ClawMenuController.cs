@@ -1046,21 +1046,14 @@ public class ClawMenuController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Runs each frame. When the timer passes the duration it advances the sequence first, then
-	/// still scales the active road icon for this frame.
+	/// Runs each frame. It scales the active road icon for this frame first, so the road reaches
+	/// full height, then advances the sequence when the timer passes the duration.
 	/// </summary>
 	protected void UpdateStageUnlockedWait()
 	{
 		if ( stageUnlockedWaiting_ )
 		{
 			stageUnlockedWaitTimer_ += RealTime.deltaTime;
-
-			// The check is strict (>), so a zero duration still waits one frame before advancing.
-			if ( stageUnlockedWaitTimer_ > stageUnlockedWaitDuration_ )
-			{
-				stageUnlockedWaiting_ = false;
-				AdvanceStageUnlockedSequenceState();
-			}
 
 			if ( StageClearUnselectedRoadIconIndex_ != stageClearActiveRoadIconIndex_ )
 			{
@@ -1070,6 +1063,13 @@ public class ClawMenuController : MonoBehaviour {
 				progressK = Mathf.Clamp( progressK, 0f, 1f );
 				progressK = TweenExt.SmoothStep( progressK );
 				Utility.SetScaleY( stageSelectRoadIcon_[stageClearActiveRoadIconIndex_].transform, progressK );
+			}
+
+			// The check is strict (>), so a zero duration still waits one frame before advancing.
+			if ( stageUnlockedWaitTimer_ > stageUnlockedWaitDuration_ )
+			{
+				stageUnlockedWaiting_ = false;
+				AdvanceStageUnlockedSequenceState();
 			}
 		}
 	}

@@ -38,7 +38,6 @@ public class ClawOrder {
 	/// run-path enemies and mimics from potentialEnemyList. Callers must pass lists they can lose.
 	/// </summary>
 	public static FieldEnemyBase.EnemyType[] GenerateOrder(ClawStage.StageType clawStage, List<FieldEnemyBase.EnemyType> initialEnemyList, List<FieldEnemyBase.EnemyType> potentialEnemyList) {
-		var initialEnemyListCount = initialEnemyList.Count;
 		var newOrder = new FieldEnemyBase.EnemyType[MaxOrderLength_];
 		for (var orderIndex = 0; orderIndex < newOrder.Length; ++orderIndex) {
 			newOrder[orderIndex] = FieldEnemyBase.EnemyType.Undefined;
@@ -62,6 +61,7 @@ public class ClawOrder {
 				initialEnemyList.Remove(enemy);
 			}
 		}
+		var initialEnemyListCount = initialEnemyList.Count;
 
 		var orderStartIndex = 0;
 		//Add one enemy from the initial enemy list always,

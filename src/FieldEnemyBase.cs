@@ -1676,6 +1676,7 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 				}
 			}
 			gameMain_.AlertEnemyDestroyed(this, false);
+			alertedEnemyDestroyed_ = true;
 		}
 	}
 	

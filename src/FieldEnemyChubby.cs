@@ -535,6 +535,7 @@ public class FieldEnemyChubby : FieldEnemyBase
     protected void EnterRollingHeadOut()
     {
         rollingState_ = RollingState.HeadOut;
+        rollingTimer_ = 0;
         HeadState_ = HeadState.Out;
         RefreshBodyLayer();
     }

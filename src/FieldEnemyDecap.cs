@@ -409,12 +409,12 @@ public class FieldEnemyDecap : FieldEnemyBase
 			}
 			case Defines.StageWall.Left :
 			{
-				limit = stageWalls_[ stageWallID ].transform.position.x - halfThickness;
+				limit = stageWalls_[ stageWallID ].transform.position.x + halfThickness;
 				break;
 			}
 			case Defines.StageWall.Right :
 			{
-				limit = stageWalls_[ stageWallID ].transform.position.x + halfThickness;
+				limit = stageWalls_[ stageWallID ].transform.position.x - halfThickness;
 				break;
 			}
 		}

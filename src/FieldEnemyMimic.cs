@@ -572,10 +572,8 @@ public class FieldEnemyMimic : FieldEnemyBase
 		//Let head go back to body while detonating
 		if (detonateAction_.Active_)
 		{
-			// Time.fixedTime grows over the whole session, so this follow rate rises with elapsed
-			// game time, not just elapsed detonation time.
-			Utility.FollowTargetLocal(splitHeadGameObject_.transform, Vector3.zero, Time.fixedTime * DeltaMoveToHeadPoint_);
-			Utility.FollowTargetLocal(headRenderer_.transform, Vector3.zero, Time.fixedTime * DeltaMoveToHeadPoint_);
+			Utility.FollowTargetLocal(splitHeadGameObject_.transform, Vector3.zero, Time.fixedDeltaTime * DeltaMoveToHeadPoint_);
+			Utility.FollowTargetLocal(headRenderer_.transform, Vector3.zero, Time.fixedDeltaTime * DeltaMoveToHeadPoint_);
 		}
 		switch (state)
 		{

@@ -593,7 +593,7 @@ public class FieldEnemyMole : FieldEnemyBase
 				// Set each joint to the enabled limit
 				for(int jointIndex = 0; jointIndex < SpineColliderCount_; jointIndex++)
 				{
-					Utility.ConfigurableJointLimit(spineJoint_[jointIndex], halfLimit);
+					Utility.ConfigurableJointLimit(spineJoint_[jointIndex], fullyExtendedLimitWithLeeway);
 				}
 				
 				startedSnapback_ = false;

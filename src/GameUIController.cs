@@ -355,7 +355,11 @@ public class GameUIController : MonoBehaviour
 		// "120 / 500".
 		cachedClearScore_ = " / " + clearScore.ToString();
 		
-		AttachParts(clawController);
+		// The claw stays between stages, so its triggers are attached only once.
+		if(null == grabUiEventTrigger_)
+		{
+			AttachParts(clawController);
+		}
 
 		// reset fades and colors (titles reset when tweens begin)
 		for(int i = 0; i < ClawOrder.NumEnemyElems_; ++i)
@@ -676,7 +680,7 @@ public class GameUIController : MonoBehaviour
 		// in time over, always keep panel visible
 		if(TimeOverWarningState_ != TimeOverWarningState.TimeOver
 			||
-			!warningPanelFadingIn_)
+			warningPanelFadingIn_)
 		{
 			float from = 0.0f;
 			float to = 1.0f;

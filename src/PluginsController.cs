@@ -97,6 +97,7 @@ public class PluginsController : MonoBehaviour
 		if (null != instance_)
 		{
 			Destroy(this.gameObject);
+			return;
 		}
 		else
 		{
@@ -143,6 +144,7 @@ public class PluginsController : MonoBehaviour
 	{
 		if (false == attemptingGPGSSignIn_)
 		{
+			attemptingGPGSSignIn_ = true;
 			PlayGameServices.authenticate();
 		}
 	}

@@ -125,7 +125,7 @@ public class RegularBob : MonoBehaviour
 		
 		// Starting past the rest period makes the first cycle begin inside the bob, shifted by
 		// TOffset_.
-		bobTimer_ = BobDuration_ + TOffset_;
+		bobTimer_ = PeriodBetweenBobsDuration_ + TOffset_;
 	}
 	
 	/// <summary>

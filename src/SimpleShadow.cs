@@ -31,11 +31,12 @@ public class SimpleShadow : MonoBehaviour
     private void LateUpdate()
     {
         // Position
-        if(null != ShadowTarget_)
+        if(null == ShadowTarget_)
         {
-            transform.eulerAngles = Vector3.zero;
-            transform.position = new Vector3(ShadowTarget_.position.x, YPos_, ShadowTarget_.position.z);
+            return;
         }
+        transform.eulerAngles = Vector3.zero;
+        transform.position = new Vector3(ShadowTarget_.position.x, YPos_, ShadowTarget_.position.z);
 
         // Scale
         float relY = ShadowTarget_.position.y - GroundLevel_;

@@ -96,8 +96,8 @@ public class Stalagmite : MonoBehaviour
 	{
 		string otherLayerName = LayerMask.LayerToName(other.gameObject.layer);
 
-		// A stalagmite stuns the claw at most once per rise.
-		if (!collidedWithClaw_)
+		// A stalagmite stuns the claw at most once per rise, and only in its raised phases.
+		if (!collidedWithClaw_ && AllowedToDamage_)
 		{
 			if (Defines.LayerIsAClawLayer(otherLayerName))
 			{

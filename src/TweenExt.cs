@@ -75,7 +75,7 @@ public static class TweenExt
 		// Four parabolic arcs that each reach the next segment boundary; each one is lower than
 		// the last.
 		if (val < 0.363636f) 
-			val = 7.5685f * val * val;
+			val = 7.5625f * val * val;
 		else if (val < 0.727272f)  
 		{
 			float v2 = val - 0.545454f;

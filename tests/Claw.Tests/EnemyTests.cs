@@ -186,7 +186,7 @@ public class EnemyTests
 		Assert.True( roller.BodyRigidbody_.addedForces.Count > forces );
 
 		roller.ReceiveExplosionDamage( roller.transform.position + Vector3.right, 5f );
-		Assert.Equal( "7- 9- 9 0", Watch( roller, 6f ) );
+		Assert.Equal( "7- 9 0", Watch( roller, 6f ) );
 	}
 
 	[Fact]
@@ -219,8 +219,17 @@ public class EnemyTests
 		FixedJoint latch = Play.Find( "MoleLatch" ).GetComponent<FixedJoint>();
 		Assert.NotNull( latch.connectedBody );
 		Assert.True( hole.localScale.x > 0.5f );
-		Grab( mole );
-		EngineLoop.Run( 1f );
+		SteerTo( mole.LockJudgementPos_ );
+		Play.Tap( Pad + "GrabSprite/Button" );
+		for( int i = 0; i < 60 && ClawController.ClawMovementState.Raising != Claw.ClawMovementState_; i++ )
+		{
+			EngineLoop.Step();
+		}
+		EngineLoop.Step();
+		// Below the snapback height the spine may stretch as far as the latch plus the leeway.
+		Assert.All( mole.GetComponentsInChildren<ConfigurableJoint>(), j => Assert.True( j.linearLimit.limit > 10.5f ) );
+		EngineLoop.Run( 2.2f );
+		Assert.True( mole.IsGrabLocked_ );
 		Assert.Null( latch.connectedBody );
 		Assert.Equal( Vector3.zero, hole.localScale );
 		Assert.True( mole.IsGrabLocked_ );
@@ -302,6 +311,7 @@ public class EnemyTests
 		EngineLoop.Run( 19.9f );
 		Assert.Equal( Color.white, background.color );
 		EngineLoop.Run( 2.5f );
+		Assert.True( Play.Find( "SceneData/Boss/ChargeFX" ).GetComponent<ParticleSystem>().isPlaying );
 		Assert.Equal( 1f, background.color.r );
 		Assert.InRange( background.color.g, 0.4f, 0.6f );
 		EngineLoop.Run( 2.6f );
@@ -311,6 +321,7 @@ public class EnemyTests
 		Assert.InRange( background.color.g, 0.4f, 0.6f );
 		EngineLoop.Run( 0.6f );
 		Assert.Equal( Color.white, background.color );
+		Assert.DoesNotContain( Play.Log, l => l.StartsWith( "Exception" ) );
 	}
 
 	[Fact]
@@ -429,6 +440,9 @@ public class EnemyTests
 		Assert.False( stalagmite.InUse_ );
 		stalagmite.BeginRise( new Vector3( 3f, 0f, 3f ), 0.5f, 10, 0 );
 		Assert.True( stalagmite.InUse_ );
+		EngineLoop.Trigger( stalagmite.transform.Find( "Collider" ).gameObject, Play.Find( "Claw/LowerLeg" ) );
+		Assert.Equal( 100, HP );
+		Assert.NotEqual( ClawController.ClawMovementState.Stunned, Claw.ClawMovementState_ );
 		float[] at = { 0.9f, 1.3f, 2.2f, 3.4f, 4.4f };
 		float[] minScale = { 0.01f, 0.02f, 1f, 6f };
 		float[] maxScale = { 0.01f, 0.99f, 1f, 6f };
@@ -459,6 +473,7 @@ public class EnemyTests
 			if( now > falling )
 			{
 				lines.Add( now - falling );
+				Assert.All( volcano.GetComponentsInChildren<VolcanoRock>(), r => Assert.InRange( Mathf.Abs( r.transform.position.x ) + Mathf.Abs( r.transform.position.z ), 0f, 5.001f ) );
 			}
 			falling = now;
 			if( 2f * volcano.RockVolliesToFire_ - 0.3f > i * EngineLoop.FrameTime )

@@ -110,6 +110,7 @@ public class WindowTests
 		Play.Find( "GameMenu/Top/5_Stage/Button(Shop)" );
 		Play.Tap( Stage1, 0.5f );
 		Play.Tap( Win + "2 Stage Select/Button(START)", Load );
+		Assert.Single( Play.Find( "GameUI/Camera/GrabSprite/Button" ).GetComponent<UIEventTrigger>().onPress );
 		Play.Tap( "GameUI/Camera/StopButton", 0.5f );
 		Play.Tap( Win + "3 Pause/Button(Options)", 3f );
 		Play.Find( "GameMenu/Top/1_Title/Button(Start)" );
