@@ -123,7 +123,7 @@ public abstract class BossBase : MonoBehaviour
 		if (!DEBUG_ALLOW_ATTACK_)
 			return;
 	
-		int currentBossDuration = (int)bossState_;
+		int stateIndex = (int)bossState_;
 		bool finishedBossStateDuration = false;
 		float t = 0.0f;
 		// The Normal wait only counts down while the subclass allows starting an attack; later
@@ -131,17 +131,17 @@ public abstract class BossBase : MonoBehaviour
 		if ((bossState_ != BossState.Normal) || CanInitiateAttack_)
 		{
 			bossStateTimer_ += Time.deltaTime;
-			if (bossStateTimer_ >= BossStateDuration_[currentBossDuration])
+			if (bossStateTimer_ >= BossStateDuration_[stateIndex])
 			{
 				// Clamps the timer so t below never exceeds 1.
-				bossStateTimer_ = BossStateDuration_[currentBossDuration];
+				bossStateTimer_ = BossStateDuration_[stateIndex];
 				// While the subclass blocks progression, Attacking holds at full time until the
 				// block lifts.
 				if ((BossState.Attacking != bossState_) || !BlockAttackProgression_)
 					finishedBossStateDuration = true;
 			}
 		}
-		t = bossStateTimer_ / BossStateDuration_[currentBossDuration];
+		t = bossStateTimer_ / BossStateDuration_[stateIndex];
 
 		switch (bossState_) 
 		{

@@ -151,67 +151,67 @@ public class BossStalagmite : BossBase
 	protected void GenerateStalagmiteStack()
 	{
 		int bound = StalagmitesStackBreadth_[(int)BossIntensity_];
-		float median_ = (float)bound / 2.0f;
+		float median = (float)bound / 2.0f;
 		// Centre index of the grid; with bound 5, median 2.5 floors to 2.
-		int centre_ = Mathf.FloorToInt(median_);
-		bool[,] spawnConditions_ = new bool[bound, bound];
+		int centre = Mathf.FloorToInt(median);
+		bool[,] spawnConditions = new bool[bound, bound];
 
 		for (int i = 0; i < bound; ++i)
 		{
 			for (int j = 0; j < bound; ++j)
 			{
 				// Seeds a plus shape: the centre row and centre column.
-				if (centre_ == i || centre_ == j)
+				if (centre == i || centre == j)
 				{
-					spawnConditions_[i, j] = true;
+					spawnConditions[i, j] = true;
 				}
 				else
 				{
-					spawnConditions_[i, j] = false;
+					spawnConditions[i, j] = false;
 				}
 			}
 		}
 
 		// Expands diagonally upward from the centre row to fill a diamond; i reaches 0, where i -
 		// 1 is -1, so a true cell left of or right of centre in row 0 would index out of range.
-		for (int i = centre_; i > -1; --i)
+		for (int i = centre; i > -1; --i)
 		{
 			for (int j = 0; j < bound; ++j)
 			{
-				if (j < centre_)
+				if (j < centre)
 				{
-					if (spawnConditions_[i, j] == true)
+					if (spawnConditions[i, j] == true)
 					{
-						spawnConditions_[i - 1, j + 1] = true;
+						spawnConditions[i - 1, j + 1] = true;
 					}
 				}
-				else if (j > centre_)
+				else if (j > centre)
 				{
-					if (spawnConditions_[i, j] == true)
+					if (spawnConditions[i, j] == true)
 					{
-						spawnConditions_[i - 1, j - 1] = true;
+						spawnConditions[i - 1, j - 1] = true;
 					}
 				}
 			}
 		}
 
 		// Mirrors the expansion downward; in the last row i + 1 equals bound.
-		for (int i = centre_; i < bound; ++i)
+		for (int i = centre; i < bound; ++i)
 		{
 			for (int j = 0; j < bound; ++j)
 			{
-				if (j < centre_)
+				if (j < centre)
 				{
-					if (spawnConditions_[i, j] == true)
+					if (spawnConditions[i, j] == true)
 					{
-						spawnConditions_[i + 1, j + 1] = true;
+						spawnConditions[i + 1, j + 1] = true;
 					}
 				}
-				else if (j > centre_)
+				else if (j > centre)
 				{
-					if (spawnConditions_[i, j] == true)
+					if (spawnConditions[i, j] == true)
 					{
-						spawnConditions_[i + 1, j - 1] = true;
+						spawnConditions[i + 1, j - 1] = true;
 					}
 				}
 			}
@@ -219,33 +219,33 @@ public class BossStalagmite : BossBase
 
 		float stageMinX = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Left);
 		float stageMaxX = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Right);
-		float stageMinY = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Bottom);
-		float stageMaxY = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Top);
+		float stageMinZ = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Bottom);
+		float stageMaxZ = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Top);
 
 		// Grid is centred on the claw; with bound 5 the first cell sits 2 * 0.75 = 1.5 units left
 		// and down of it.
-		float minOffset = -centre_ * StalagmiteSpacing_;
+		float minOffset = -centre * StalagmiteSpacing_;
 		Vector3 clawPos = ClawGameMain.Instance_.ClawController_.transform.position;
 		float initialX = clawPos.x + minOffset;
 		float positionX = initialX;
-		float startZ = clawPos.z + minOffset;
+		float positionZ = clawPos.z + minOffset;
 
 		// Spawn stalagmites!
 		for (int i = 0; i < bound; ++i)
 		{
 			for (int j = 0; j < bound; ++j)
 			{
-				if (spawnConditions_[i, j] == true)
+				if (spawnConditions[i, j] == true)
 				{
 					// Cells outside the stage walls are skipped but still advance the position,
 					// keeping the grid aligned.
-					if (positionX > stageMinX && positionX < stageMaxX && startZ > stageMinY && startZ < stageMaxY)
+					if (positionX > stageMinX && positionX < stageMaxX && positionZ > stageMinZ && positionZ < stageMaxZ)
 					{
-						Vector3 stalagmitePos = new Vector3(positionX, 0.0f, startZ);
-						float distToClaw = Vector2.Distance(new Vector2(positionX, startZ), new Vector2(clawPos.x, clawPos.z));
+						Vector3 stalagmitePos = new Vector3(positionX, 0.0f, positionZ);
+						float distToClaw = Vector2.Distance(new Vector2(positionX, positionZ), new Vector2(clawPos.x, clawPos.z));
 						// Rise is delayed 0.5 s per unit of distance, so the ring spreads outward
 						// from the claw.
-						float startDelay = 0.5f * distToClaw;
+						float startDelay = StackSpacingDelay_ * distToClaw;
 						RaiseStalagmite(stalagmitePos, startDelay);
 					}
 				}
@@ -253,7 +253,7 @@ public class BossStalagmite : BossBase
 				positionX += StalagmiteSpacing_;
 			}
 
-			startZ += StalagmiteSpacing_;
+			positionZ += StalagmiteSpacing_;
 			positionX = initialX;
 		}
 

@@ -80,36 +80,36 @@ public class BossVolcano : BossBase
 		float worldMinX = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Left);
 		// The Z range is derived from the Top wall only; the mirrored result assumes the stage is
 		// symmetric around zero.
-		float worldMaxY = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Top);
+		float worldMaxZ = ClawGameMain.Instance_.FindStageWallLimit(Defines.StageWall.Top);
 
-		bool findMinimum = true;
-		int multKeep = 0;
-		while (findMinimum)
+		bool findMinX = true;
+		int xMultiple = 0;
+		while (findMinX)
 		{
-			++multKeep;
-			if (-multKeep * DistanceBetweenRocks_ < worldMinX)
+			++xMultiple;
+			if (-xMultiple * DistanceBetweenRocks_ < worldMinX)
 			{
-				findMinimum = false;
+				findMinX = false;
 			}
 			else
 			{
-				rockMinX_ = -multKeep * DistanceBetweenRocks_;
+				rockMinX_ = -xMultiple * DistanceBetweenRocks_;
 			}
 		}
 		rockMaxX_ = -rockMinX_;
 
-		bool findMin = true;
-		int mult = 0;
-		while (findMin)
+		bool findMinZ = true;
+		int zMultiple = 0;
+		while (findMinZ)
 		{
-			++mult;
-			if (-mult * DistanceBetweenRocks_ < -worldMaxY)
+			++zMultiple;
+			if (-zMultiple * DistanceBetweenRocks_ < -worldMaxZ)
 			{
-				findMin = false;
+				findMinZ = false;
 			}
 			else
 			{
-				rockMinZ_ = -mult * DistanceBetweenRocks_;
+				rockMinZ_ = -zMultiple * DistanceBetweenRocks_;
 			}
 		}
 		rockMaxZ_ = -rockMinZ_;

@@ -40,8 +40,8 @@ public class ClawGameMain : MonoBehaviour
 	protected GameUIController uiController_;
 	protected List<FieldEnemyBase> fieldEnemies_ = new List<FieldEnemyBase>();
 	public List<FieldEnemyBase> FieldEnemies_ { get { return fieldEnemies_; } }
-	public ClawMainCameraController MainCamera_ { get { return camShake_; } }
-	protected ClawMainCameraController camShake_;
+	public ClawMainCameraController MainCamera_ { get { return mainCamera_; } }
+	protected ClawMainCameraController mainCamera_;
 	protected ClawController clawController_;
 	public ClawController ClawController_ { get { return clawController_; } }
 
@@ -225,8 +225,8 @@ public class ClawGameMain : MonoBehaviour
 		{
 			// Example: a max of 6 with 1 enemy left spawns 5. Each spawn adds to the field only
 			// through PlaceOnStage, so the count is taken once, before the loop.
-			int i = ( maxSceneEnemyCount_ - FieldEnemies_.Count );
-			for( int c = 0; c < i; c++ )
+			int enemiesToSpawn = ( maxSceneEnemyCount_ - FieldEnemies_.Count );
+			for( int c = 0; c < enemiesToSpawn; c++ )
 			{
 				SpawnNewEnemy();
 			}
@@ -320,7 +320,7 @@ public class ClawGameMain : MonoBehaviour
 			feb.ReceiveBossAttackShake( TestShakeForce_ );
 		}
 		clawController_.ReceiveBossAttackShake( TestShakeForceClaw_, damage, -1 );
-		camShake_.ShakeInitiate( TestCamShakeDuration_, TestCamMaxShakeOffset_, TestCamMaxShakeIterations_ );
+		mainCamera_.ShakeInitiate( TestCamShakeDuration_, TestCamMaxShakeOffset_, TestCamMaxShakeIterations_ );
 	}
 	#endregion Arm State.
 
@@ -361,8 +361,8 @@ public class ClawGameMain : MonoBehaviour
 
         // Camera is already placed in the scene.
 		GameObject cam = GameObject.FindGameObjectWithTag( Tags.MainCamera );
-		camShake_ = cam.GetComponent<ClawMainCameraController>();
-        camShake_.ZoomTarget_ = clawController_.ZoomTarget_;
+		mainCamera_ = cam.GetComponent<ClawMainCameraController>();
+        mainCamera_.ZoomTarget_ = clawController_.ZoomTarget_;
 
 		// Enemy Indicator Pool.
 		GameObject enemyIndicatorIconPoolGo = Utility.InstantiateAsChildOf( "System/EnemyIndicatorIconPool", transform, true );
@@ -451,8 +451,8 @@ public class ClawGameMain : MonoBehaviour
 	protected void PopulateFieldEnemyList()
 	{
 		fieldEnemies_.Clear();
-		FieldEnemyBase[] f = FindObjectsOfType( typeof( FieldEnemyBase ) ) as FieldEnemyBase[];
-		foreach( FieldEnemyBase feb in f )
+		FieldEnemyBase[] foundEnemies = FindObjectsOfType( typeof( FieldEnemyBase ) ) as FieldEnemyBase[];
+		foreach( FieldEnemyBase feb in foundEnemies )
 		{
 			fieldEnemies_.Add( feb );
 		}
@@ -464,29 +464,29 @@ public class ClawGameMain : MonoBehaviour
 	/// </summary>
 	public float FindStageWallLimit( Defines.StageWall stageWall )
 	{
-		float f = 0f;
+		float wallLimit = 0f;
 		int iStageWall = (int) stageWall;
 		float mod = 0.5f * stageWalls_[ iStageWall ].transform.localScale.y;
 		switch( stageWall )
 		{
 			case Defines.StageWall.Top:
-				f = stageWalls_[ iStageWall ].transform.position.z - mod;
+				wallLimit = stageWalls_[ iStageWall ].transform.position.z - mod;
 				break;
 				
 			case Defines.StageWall.Bottom:
-				f = stageWalls_[ iStageWall ].transform.position.z + mod;
+				wallLimit = stageWalls_[ iStageWall ].transform.position.z + mod;
 				break;
 				
 			case Defines.StageWall.Left:
-				f = stageWalls_[ iStageWall ].transform.position.x + mod;
+				wallLimit = stageWalls_[ iStageWall ].transform.position.x + mod;
 				break;
 				
 			case Defines.StageWall.Right:
-				f = stageWalls_[ iStageWall ].transform.position.x - mod;
+				wallLimit = stageWalls_[ iStageWall ].transform.position.x - mod;
 				break;
 		}
 		
-		return f;
+		return wallLimit;
 	}
 
 	/// <summary>
@@ -968,9 +968,9 @@ public class ClawGameMain : MonoBehaviour
 		if( null == unusedRunPath )
 		{
 			// Iterates a copy because Remove on the list being enumerated would throw.
-			List<FieldEnemyBase.EnemyType> optionsWithRemovedRunpathFives = new List<FieldEnemyBase.EnemyType>();
-			Utility.ShallowCopy( populatedOptions, optionsWithRemovedRunpathFives );
-			foreach( FieldEnemyBase.EnemyType potentialType in optionsWithRemovedRunpathFives )
+			List<FieldEnemyBase.EnemyType> populatedOptionsCopy = new List<FieldEnemyBase.EnemyType>();
+			Utility.ShallowCopy( populatedOptions, populatedOptionsCopy );
+			foreach( FieldEnemyBase.EnemyType potentialType in populatedOptionsCopy )
 			{
 				if( FieldEnemyBase.NeedsRunPathDefine_[ (int) potentialType ] )
 				{
@@ -996,12 +996,12 @@ public class ClawGameMain : MonoBehaviour
 		{
 			// For the types that spawn, Determine what %age of the whole does the spawn rate correspond to.
 			// Otherwise, set to zero regardless.
-			FieldEnemyBase.EnemyType tmpType = (FieldEnemyBase.EnemyType) j;
-			if( populatedOptions.Contains( tmpType ) )
+			FieldEnemyBase.EnemyType enemyType = (FieldEnemyBase.EnemyType) j;
+			if( populatedOptions.Contains( enemyType ) )
 			{
 				// Each share is a percentage of the summed rates. Example: rates 2, 1 and 1 give
 				// 50, 25 and 25.
-				probabilitySplit[ j ] = ( 100f * ( (float) sceneData_.SpawnRate_[ (int) tmpType ] / (float) sumSpawnRates ) );
+				probabilitySplit[ j ] = ( 100f * ( (float) sceneData_.SpawnRate_[ (int) enemyType ] / sumSpawnRates ) );
 			}
 			else
 			{
@@ -1011,7 +1011,7 @@ public class ClawGameMain : MonoBehaviour
 		}
 		
 		
-		float randomFrac = Utility.RandomPercentage();
+		float randomPercent = Utility.RandomPercentage();
 		FieldEnemyBase.EnemyType choice = FieldEnemyBase.EnemyType.Undefined;
 		float percentSample = 0f;
 
@@ -1020,7 +1020,7 @@ public class ClawGameMain : MonoBehaviour
 		for( int j = 0; j < 13; j++ )
 		{
 			percentSample += probabilitySplit[ j ];
-			if( randomFrac <= percentSample )
+			if( randomPercent <= percentSample )
 			{
 				// Match.
 				choice = (FieldEnemyBase.EnemyType) j;
@@ -1050,9 +1050,9 @@ public class ClawGameMain : MonoBehaviour
 					bool modificationDone = false;
 					// Reads upcomingOrders_ from orderCounter_ up to orderLength_, which stays
 					// within the 5-slot array as long as orderLength_ is at most 5.
-					FieldEnemyBase.EnemyType futureState = (FieldEnemyBase.EnemyType) upcomingOrders_[ orderCounter_ + RemovalModifierEnemyCounter ];
+					FieldEnemyBase.EnemyType orderEnemyType = upcomingOrders_[ orderCounter_ + RemovalModifierEnemyCounter ];
 					
-					if( futureState != FieldEnemyBase.EnemyType.Undefined )
+					if( orderEnemyType != FieldEnemyBase.EnemyType.Undefined )
 					{
 						// Go down the list removing that enemy.
 						bool orderTypeAlreadyPresentOnField = false;
@@ -1062,7 +1062,7 @@ public class ClawGameMain : MonoBehaviour
 						
 						foreach( FieldEnemyBase feb in fieldEnemyMutableCopy )	// Do not remove elements from this guy ever.
 						{
-							if( feb.EnemyType_ == futureState )
+							if( feb.EnemyType_ == orderEnemyType )
 							{
 								orderTypeAlreadyPresentOnField = true;
 								// Remove Item.
@@ -1076,10 +1076,10 @@ public class ClawGameMain : MonoBehaviour
 						if( !orderTypeAlreadyPresentOnField )
 						{
 							// Exception for runpath gates ( if runpath required, runpath must be obtained. )
-							if( null != unusedRunPath || !FieldEnemyBase.NeedsRunPathDefine_[ (int) futureState ] )
+							if( null != unusedRunPath || !FieldEnemyBase.NeedsRunPathDefine_[ (int) orderEnemyType ] )
 							{
 								// Enemy is to be spawned.
-								choice = futureState;
+								choice = orderEnemyType;
 								modificationDone = true;
 							}
 						}
@@ -1128,20 +1128,20 @@ public class ClawGameMain : MonoBehaviour
 			for( int j = 0; j < sceneData_.StandPoints_.Length; j++ )
 			{
 				Vector2 spPosAsPlane = new Vector2( sceneData_.StandPoints_[ j ].transform.position.x, sceneData_.StandPoints_[ j ].transform.position.z );
-				float maxEnemyCloseness = float.MaxValue;
+				float nearestDistance = float.MaxValue;
 
 				foreach( FieldEnemyBase feb in fieldEnemies_ )
 				{
 					float enemyDist = Vector2.Distance( spPosAsPlane, new Vector2( feb.transform.position.x, feb.transform.position.z ) );
-					if( enemyDist < maxEnemyCloseness )
+					if( enemyDist < nearestDistance )
 					{
-						maxEnemyCloseness = enemyDist;
+						nearestDistance = enemyDist;
 					}
 				}
 
 				// Stand points only check distance to enemies, not to the claw, unlike the
 				// scatterpoints below.
-				if( maxEnemyCloseness > DisallowScatterpointMinThreshold_ )
+				if( nearestDistance > DisallowScatterpointMinThreshold_ )
 				{
 					possibles.Add( j );
 				}
@@ -1161,41 +1161,41 @@ public class ClawGameMain : MonoBehaviour
 
 		// Sort as per closeness as per distance.
 		List<Vector2> possibleSpawnPoints = new List<Vector2>();
-		int closestAllIndex = -1;
-		float closestAllMaxInd = 0f;
+		int furthestScatterIndex = -1;
+		float furthestScatterDistance = 0f;
 
 		// Each scatterpoint is scored by its distance to the nearest field enemy or to the claw,
 		// whichever is nearer. With no enemies on the field, the claw distance alone decides the
 		// score.
 		for( int j = 0; j < SpawnPosScatterPointCount_; j++ )
 		{
-			float maxEnemyCloseness = float.MaxValue;
+			float nearestDistance = float.MaxValue;
 			foreach( FieldEnemyBase feb in fieldEnemies_ )
 			{
 				float enemyDist = Vector2.Distance( scatters[ j ], new Vector2( feb.transform.position.x, feb.transform.position.z ) );
-				if( enemyDist < maxEnemyCloseness )
+				if( enemyDist < nearestDistance )
 				{
-					maxEnemyCloseness = enemyDist;
+					nearestDistance = enemyDist;
 				}
 			}
 
 			float playerDist = Vector2.Distance( scatters[ j ], new Vector2( clawController_.transform.position.x, clawController_.transform.position.z ) );
-			if( playerDist < maxEnemyCloseness )
+			if( playerDist < nearestDistance )
 			{
-				maxEnemyCloseness = playerDist;
+				nearestDistance = playerDist;
 			}
 
 			// Tracks the best-scoring scatterpoint as a fallback, so a crowded field still yields
 			// a spot. If every score is 0 the index stays -1 and the method returns Vector3.zero.
-			if( maxEnemyCloseness > closestAllMaxInd )
+			if( nearestDistance > furthestScatterDistance )
 			{
-				closestAllIndex = j;
-				closestAllMaxInd = maxEnemyCloseness;
+				furthestScatterIndex = j;
+				furthestScatterDistance = nearestDistance;
 			}
 
 			// Example: with the threshold at 3, a point 2.5 from the nearest enemy is only a
 			// fallback, while one 3.2 away joins the random pool.
-			if( maxEnemyCloseness > DisallowScatterpointMinThreshold_ )
+			if( nearestDistance > DisallowScatterpointMinThreshold_ )
 			{
 				possibleSpawnPoints.Add( scatters[ j ] );
 			}
@@ -1207,10 +1207,10 @@ public class ClawGameMain : MonoBehaviour
 			Vector2 spawnPoint = possibleSpawnPoints[ spawnPointOrdinal ];
 			enemyPosAsVec = new Vector3( spawnPoint.x, 0f, spawnPoint.y );
 		}
-		else if( closestAllIndex != -1 )
+		else if( furthestScatterIndex != -1 )
 		{
 			// Accept furthest anyway.
-			enemyPosAsVec = new Vector3( scatters[ closestAllIndex ].x, 0f, scatters[ closestAllIndex ].y );
+			enemyPosAsVec = new Vector3( scatters[ furthestScatterIndex ].x, 0f, scatters[ furthestScatterIndex ].y );
 		}
 		
 		return enemyPosAsVec;

@@ -560,18 +560,18 @@ public class ClawGameManager : MonoBehaviour
 
 		// Menu, sound, transition, UI, plugins and claw objects stay active through the load; the
 		// rest are hidden until CloseLoadingScreen turns them back on.
-		for( int penis = 0; penis < (int) PersistentObjectType.PersistentObjectTypes; ++penis )
+		for( int i = 0; i < (int) PersistentObjectType.PersistentObjectTypes; ++i )
 		{
-			if(		penis != (int) PersistentObjectType.GameMenu
-				&&	penis != (int) PersistentObjectType.SoundManager
-				&&	penis != (int) PersistentObjectType.ScreenTransitionManager
-				&&	penis != (int) PersistentObjectType.GameUI
-				&&	penis != (int) PersistentObjectType.PluginsController
-				&&	penis != (int) PersistentObjectType.Claw
-				&&	null != persistentGameObject_[penis] )
+			if(		i != (int) PersistentObjectType.GameMenu
+				&&	i != (int) PersistentObjectType.SoundManager
+				&&	i != (int) PersistentObjectType.ScreenTransitionManager
+				&&	i != (int) PersistentObjectType.GameUI
+				&&	i != (int) PersistentObjectType.PluginsController
+				&&	i != (int) PersistentObjectType.Claw
+				&&	null != persistentGameObject_[i] )
 			{
 
-				persistentGameObject_[penis].SetActive( false );
+				persistentGameObject_[i].SetActive( false );
 			}
 		}
 
@@ -647,13 +647,13 @@ public class ClawGameManager : MonoBehaviour
 		if( completedLoadingAsync_ && completedUnloadingAsync_ )
 		{
 			// On stage load, turn off all objects in array. Turn on objects again when loading screen closed.
-			for( int dildo = 0; dildo < (int) PersistentObjectType.PersistentObjectTypes; ++dildo )
+			for( int i = 0; i < (int) PersistentObjectType.PersistentObjectTypes; ++i )
 			{
-				if(		dildo != (int) PersistentObjectType.GameMenu
-					&&	dildo != (int) PersistentObjectType.GameWindow
-					&&	null != persistentGameObject_[dildo] )
+				if(		i != (int) PersistentObjectType.GameMenu
+					&&	i != (int) PersistentObjectType.GameWindow
+					&&	null != persistentGameObject_[i] )
 				{
-					persistentGameObject_[dildo].SetActive( true );
+					persistentGameObject_[i].SetActive( true );
 				}
 			}
 

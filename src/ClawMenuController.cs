@@ -197,7 +197,7 @@ public class ClawMenuController : MonoBehaviour {
 		stageSelectRightButtonPanel_	= menuPages_[1].transform.Find( "Button(Right)" ).GetComponent<UIPanel>();
 		stageSelectLeftButton_			= stageSelectLeftButtonPanel_.transform.Find( "Container/Button" ).GetComponent<UIButton>();
 		stageSelectRightButton_			= stageSelectRightButtonPanel_.transform.Find( "Container/Button" ).GetComponent<UIButton>();
-		int newIndex = 0;
+		int stageIndex = 0;
 
 		// 6 worlds of 7 stages fill 42 flat slots. Index = world*7 + stage, for example world 2,
 		// stage 3 is 1*7+2 = 9.
@@ -207,29 +207,29 @@ public class ClawMenuController : MonoBehaviour {
 
 			for ( int j = 0; j < 7; ++j )
 			{
-				stageSelectIcons_[newIndex] = worldTransforms_[i].Find( "Stage" + ( j + 1 ) ).
+				stageSelectIcons_[stageIndex] = worldTransforms_[i].Find( "Stage" + ( j + 1 ) ).
 				gameObject;
 
 				if ( j == 0 ) //The first stage of each world has no road icon leading to it
 				{
-					stageSelectRoadIcon_[newIndex] = null;
+					stageSelectRoadIcon_[stageIndex] = null;
 				}
 				else
 				{
 					// The road leading into stage j+1 is named "Sprite" + (j-1), so stage 2's road
 					// is "Sprite0".
-					stageSelectRoadIcon_[newIndex] = worldTransforms_[i].Find( "Sprite" + ( j - 1 ) ).gameObject;
+					stageSelectRoadIcon_[stageIndex] = worldTransforms_[i].Find( "Sprite" + ( j - 1 ) ).gameObject;
 				}
 
-				stageSelectNewIcons_[newIndex]			= stageSelectIcons_[newIndex].transform.Find( "Label(NEW)" ).GetComponent<UILabel>();
-				stageSelectStageNameLabels_[newIndex]	= stageSelectIcons_[newIndex].transform.Find( "Label(Name)" ).GetComponent<UILabel>();
+				stageSelectNewIcons_[stageIndex]			= stageSelectIcons_[stageIndex].transform.Find( "Label(NEW)" ).GetComponent<UILabel>();
+				stageSelectStageNameLabels_[stageIndex]	= stageSelectIcons_[stageIndex].transform.Find( "Label(Name)" ).GetComponent<UILabel>();
 
 				for ( int k = 0; k < 5; ++k )
 				{
-					stageSelectRankStars_[newIndex, k] = stageSelectIcons_[newIndex].transform.Find( ( k + 1 ) + " Star" ).GetComponent<UISprite>();
+					stageSelectRankStars_[stageIndex, k] = stageSelectIcons_[stageIndex].transform.Find( ( k + 1 ) + " Star" ).GetComponent<UISprite>();
 				}
 
-				++newIndex;
+				++stageIndex;
 			}
 		}
 

@@ -500,13 +500,13 @@ public class ClawWindowController : MonoBehaviour {
 		int bestScore = (int)ClawSaveManager.GetSaveableType(ClawSaveManager.SaveableType.BestScore, stageType);
 		int targetScore = ClawStage.StageTypeData_[stageType].targetScore_;
 		// The rank is a star count. For example, rank 3 fills stars 0–2 and greys out stars 3–4.
-		int checkRank = ClawRank.DetermineRankFromAchievedScoreAndTargetScore(bestScore, targetScore, stageCleared);
+		int rankAchieved = ClawRank.DetermineRankFromAchievedScoreAndTargetScore(bestScore, targetScore, stageCleared);
 		
 		stageName_.text = ClawStage.GetStageDisplayName(referencingStageType_, ClawStage.StageDisplayNameType.Window);
 		timeLimitLabel_.text = Localization.Get("StageInfo01") + ": " + ClawStage.StageTypeData_[stageType].timeLimit_.ToString() + Localization.Get("StageInfo07");
 		bestScoreLabel_.text = Localization.Get("StageInfo02") + ": " + bestScore.ToString();
 		for (int i = 0; i < 5; ++i) {
-			if (checkRank > i) {
+			if (rankAchieved > i) {
 				bestRankStarSprites_[i].color = FilledStarColor_;
 			} else {
 				bestRankStarSprites_[i].color = EmptyStarColor_;
@@ -742,7 +742,7 @@ public class ClawWindowController : MonoBehaviour {
 		loginBonusDetailLabel_.text = loginBonusMessage;
 	}
 	
-	public string ContructDefaultSNSComment() {
+	public string ConstructDefaultSNSComment() {
 		string constructedComment = string.Empty;
 		
 		string stageInternationalName = ClawStage.GetStageDisplayName(ClawGameManager.Instance_.LastStage_, ClawStage.StageDisplayNameType.SNS);
@@ -769,7 +769,7 @@ public class ClawWindowController : MonoBehaviour {
 		}
 
 		ClawStage.StageType lastStage = ClawGameManager.Instance_.LastStage_;
-		snsCommentLabel_.text = ContructDefaultSNSComment();
+		snsCommentLabel_.text = ConstructDefaultSNSComment();
 		// 110 must match the limit checked in VerifySNSMessageLength.
 		snsLimitLabel_.text = Localization.Get("SNSCharacterLimit") + 110.ToString();
 		loadScreenshot_.LoadScreenshot(PluginsController.Instance_.PathToSNSImage_);
@@ -802,8 +802,8 @@ public class ClawWindowController : MonoBehaviour {
 		int repairKitsGained = 2;
 		// The page shows the count before the present, assuming the 2 kits have already been
 		// added. For example, 9 kits now shows ×7 → 9.
-		int repairKitsProcessed = currentRepairKits - repairKitsGained;
-		repairPresentRepairKitCountLabel_.text = "×" + repairKitsProcessed.ToString();
+		int repairKitsBeforePresent = currentRepairKits - repairKitsGained;
+		repairPresentRepairKitCountLabel_.text = "×" + repairKitsBeforePresent.ToString();
 		repairPresentRepairKitCountLabelAfter_.text = currentRepairKits.ToString();
 		string stageName = ClawStage.GetStageDisplayName(ClawGameManager.Instance_.LastStage_, ClawStage.StageDisplayNameType.Window);
 		string repairKitsGainedText = repairKitsGained.ToString();
@@ -824,8 +824,8 @@ public class ClawWindowController : MonoBehaviour {
 		if (false == IgnoreInput_) {
 			// At zero arm HP the player is sent to the must-buy page. Otherwise they get the
 			// optional repair prompt.
-			bool hasRepairKits = ClawGameManager.Instance_.ShouldFireRepairKitPrompt();
-			if (hasRepairKits) {
+			bool shouldPromptRepair = ClawGameManager.Instance_.ShouldFireRepairKitPrompt();
+			if (shouldPromptRepair) {
 				if (ClawGameManager.Instance_.ArmHP_ == 0) {
 					EnterCallbackForLaunchMustBuy();
 				} else {
@@ -967,8 +967,8 @@ public class ClawWindowController : MonoBehaviour {
 	
 	public void OnPressGameOverContinueButton() {
 		if (false == IgnoreInput_) {
-			bool hasRepairKitsCached = ClawGameManager.Instance_.RepairKitCount_ > 0;
-			if (hasRepairKitsCached) {
+			bool hasRepairKits = ClawGameManager.Instance_.RepairKitCount_ > 0;
+			if (hasRepairKits) {
 				EnterCallbackForHealCraneInGame();
 			} else {
 				EnterCallbackForLaunchBuyPrompt();
@@ -999,8 +999,8 @@ public class ClawWindowController : MonoBehaviour {
 	
 	public void OnPressFailedRetryButton () {
 		if (false == IgnoreInput_) {
-			bool hasRepairKits = ClawGameManager.Instance_.ShouldFireRepairKitPrompt();
-			if (hasRepairKits) {
+			bool shouldPromptRepair = ClawGameManager.Instance_.ShouldFireRepairKitPrompt();
+			if (shouldPromptRepair) {
 				EnterCallbackForLaunchRepairKitPrompt();
 			} else {
 				BeginPlayingSelectedStage();

@@ -98,14 +98,14 @@ public class EffectManager : MonoBehaviour
     public void Setup()
     {
         // create an effect pool for each effect
-        Object originalExplosionPool = Resources.Load("System/EffectPool");
+        Object originalEffectPool = Resources.Load("System/EffectPool");
 
         // One pool per type from 0 to EffectTypes - 1, so effectPools_ has no empty slots and
         // GetEffectPool() can index it directly.
         for (int i = 0; i < (int)EffectType.EffectTypes; i++)
         {
             // instantiate
-            GameObject newEffectPool = Instantiate(originalExplosionPool) as GameObject;
+            GameObject newEffectPool = Instantiate(originalEffectPool) as GameObject;
 
             // child of manager, so when our manager is is_active_ = false, all
             // effect pools and effects are also (in Awake())

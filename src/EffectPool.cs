@@ -40,12 +40,12 @@ public class EffectPool : MonoBehaviour
 
         // create effects, load all from disk for speed
         // effect resources are in folder "Effects/..."
-        Object originalExplosion = Resources.Load("Effects/" + effectName);
+        Object originalEffect = Resources.Load("Effects/" + effectName);
 
         for (int i = 0; i < effectArraySize_; i++)
         {
-            // create explosion effect
-            GameObject newEffect = Instantiate(originalExplosion) as GameObject;
+            // create effect
+            GameObject newEffect = Instantiate(originalEffect) as GameObject;
 
             // make Pool Child of effect pool, and wont be
             // deactived since it (the pool) will be active

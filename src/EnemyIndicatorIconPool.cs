@@ -28,8 +28,8 @@ public class EnemyIndicatorIconPool : MonoBehaviour
         for (int i = 0; i < EnemyIndicatorIconCount_; ++i)
         {
             // Icons are parented under "Panel" so NGUI draws them.
-            GameObject newState = Utility.InstantiateAsChildOf(originalIcon, parent, true);
-            icon_[i] = newState.GetComponent<EnemyIndicatorIcon>();
+            GameObject newIcon = Utility.InstantiateAsChildOf(originalIcon, parent, true);
+            icon_[i] = newIcon.GetComponent<EnemyIndicatorIcon>();
             icon_[i].Setup(this, i, mainCamera, nguiCamera);
             
             iconInUse_[i] = false;

@@ -1487,8 +1487,8 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 			
 			BodyRigidbody_.transform.rotation = Quaternion.Slerp(seekRecoveryPositionInitRot_, fromToRotation_ * seekRecoveryPositionInitRot_, rollT);
 			
-			Vector3 direction = new Vector3(seekRecoveryPositionInitPos_.x, StartStandingHeight_, seekRecoveryPositionInitPos_.z);
-			BodyRigidbody_.transform.position = Vector3.Lerp(seekRecoveryPositionInitPos_, direction, rollT);
+			Vector3 rollEndPos = new Vector3(seekRecoveryPositionInitPos_.x, StartStandingHeight_, seekRecoveryPositionInitPos_.z);
+			BodyRigidbody_.transform.position = Vector3.Lerp(seekRecoveryPositionInitPos_, rollEndPos, rollT);
 			
 			float currentHeadBackX = Mathf.Lerp(headBackXDegrees_, RecoveryHeadBackXDegrees_, rollT);
 			SetHeadBack(currentHeadBackX);
@@ -1548,9 +1548,9 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 				fromToRotation_ = Quaternion.FromToRotation(BodyRigidbody_.transform.up, Vector3.up);
 				BodyRigidbody_.transform.rotation = fromToRotation_ * BodyRigidbody_.transform.rotation;
 				
-				Vector3 offset = new Vector3(BodyRigidbody_.transform.position.x, EndStandingHeight_, BodyRigidbody_.transform.position.z);
-				offset += EndStandingBackOffset_ * BodyRigidbody_.transform.forward;
-				BodyRigidbody_.transform.position = offset;
+				Vector3 standingPos = new Vector3(BodyRigidbody_.transform.position.x, EndStandingHeight_, BodyRigidbody_.transform.position.z);
+				standingPos += EndStandingBackOffset_ * BodyRigidbody_.transform.forward;
+				BodyRigidbody_.transform.position = standingPos;
 				
 				seekRecoveryPositionInitPos_ = BodyRigidbody_.transform.position;
 			}
@@ -1761,9 +1761,9 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 				// The count leaves out the run path's own transform, which GetComponentsInChildren
 				// also returns. The children are expected to be named Way0, Way1 and so on, and
 				// any name not found leaves a null entry.
-				int nextWaypointLength = childTransforms.Length - 1;
-				waypoints_ = new Transform[nextWaypointLength];
-				for(int i = 0; i < nextWaypointLength; i++) {
+				int waypointCount = childTransforms.Length - 1;
+				waypoints_ = new Transform[waypointCount];
+				for(int i = 0; i < waypointCount; i++) {
 					waypoints_[i] = runPath.transform.Find("Way" + i.ToString());
 				}
 				

@@ -298,18 +298,18 @@ public class FieldEnemyChubby : FieldEnemyBase
                 headInOutRevertingMass_ = false;
             }
 
-            float revertTimer = headInOutRevertingMassTimer_ / HeadInOutRevertingMassDuration_;
-            revertTimer = Mathf.Clamp(revertTimer, 0f, 1f);
+            float revertT = headInOutRevertingMassTimer_ / HeadInOutRevertingMassDuration_;
+            revertT = Mathf.Clamp(revertT, 0f, 1f);
             
             switch (headState_)
             {
                 case HeadState.In:
-                    rigidbody.mass = Mathf.Lerp(heavyRigidbodyMass_, lightRigidbodyMass_, revertTimer);
-                    withdrawnRigidbody_.mass = Mathf.Lerp(lightRigidbodyMass_, heavyRigidbodyMass_, revertTimer);
+                    rigidbody.mass = Mathf.Lerp(heavyRigidbodyMass_, lightRigidbodyMass_, revertT);
+                    withdrawnRigidbody_.mass = Mathf.Lerp(lightRigidbodyMass_, heavyRigidbodyMass_, revertT);
                     break;
                 case HeadState.Out:
-                    rigidbody.mass = Mathf.Lerp(lightRigidbodyMass_, heavyRigidbodyMass_, revertTimer);
-                    withdrawnRigidbody_.mass = Mathf.Lerp(heavyRigidbodyMass_, lightRigidbodyMass_, revertTimer);
+                    rigidbody.mass = Mathf.Lerp(lightRigidbodyMass_, heavyRigidbodyMass_, revertT);
+                    withdrawnRigidbody_.mass = Mathf.Lerp(heavyRigidbodyMass_, lightRigidbodyMass_, revertT);
                     break;
             }
         }

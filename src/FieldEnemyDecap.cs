@@ -424,7 +424,7 @@ public class FieldEnemyDecap : FieldEnemyBase
 	
 	protected bool ColliderRingOutInDirection( Collider ringOutComp, Defines.StageWall direction )
 	{
-		bool ringOutProcessed = false;
+		bool ringedOut = false;
 		float limit = FindStageWallLimit( direction );
 		
 		int directionID = (int)direction;
@@ -433,27 +433,27 @@ public class FieldEnemyDecap : FieldEnemyBase
 			case Defines.StageWall.Top :
 			{
 				// A part is out when it is past the inner face of that wall on the wall's axis.
-				ringOutProcessed = ringOutComp.transform.position.z > limit;
+				ringedOut = ringOutComp.transform.position.z > limit;
 				break;
 			}
 			case Defines.StageWall.Bottom :
 			{
-				ringOutProcessed = ringOutComp.transform.position.z < limit;
+				ringedOut = ringOutComp.transform.position.z < limit;
 				break;
 			}
 			case Defines.StageWall.Left :
 			{
-				ringOutProcessed = ringOutComp.transform.position.x < limit;
+				ringedOut = ringOutComp.transform.position.x < limit;
 				break;
 			}
 			case Defines.StageWall.Right :
 			{
-				ringOutProcessed = ringOutComp.transform.position.x > limit;
+				ringedOut = ringOutComp.transform.position.x > limit;
 				break;
 			}
 		}
 		
-		return ringOutProcessed;
+		return ringedOut;
 	}
 	
 	protected void CheckForAndRespondToRingOuts()
@@ -656,8 +656,8 @@ public class FieldEnemyDecap : FieldEnemyBase
 		float forceAmount = RejectFromCauldronForce_;
 		// The body is pushed along the line from the other collider to the head, with a 5.0
 		// impulse.
-		Vector3 force = ( transform.position - other.transform.position ).normalized;
-		BodyRigidbody_.AddForce( forceAmount * force, ForceMode.Impulse );
+		Vector3 pushDirection = ( transform.position - other.transform.position ).normalized;
+		BodyRigidbody_.AddForce( forceAmount * pushDirection, ForceMode.Impulse );
 	}
 
 	protected bool DisplayBody_

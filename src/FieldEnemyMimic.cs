@@ -182,7 +182,7 @@ public class FieldEnemyMimic : FieldEnemyBase
 			else { return fallOverAllowed_; }
 		}
 	}
-	protected bool IsExploding
+	protected bool IsExploding_
 	{
 		get
 		{
@@ -202,7 +202,7 @@ public class FieldEnemyMimic : FieldEnemyBase
 				!Respawning_ &&
 				!GroundRecovering_ &&
 				BodySplitFromHead_ &&
-				!IsExploding  //no score if detonating via falling into lava 
+				!IsExploding_  //no score if detonating via falling into lava 
 				);
 		}
 	}
@@ -297,13 +297,13 @@ public class FieldEnemyMimic : FieldEnemyBase
 		if(!IsGrabLocked_ || detonateAction_.Active_) { return; }
 
 		// Begin detonation is delayed until claw has been raised so-far up.
-		bool stateOkay = gameMain_.ClawController_.ClawMovementState_ == ClawController.ClawMovementState.Raising;
+		bool clawRaising = gameMain_.ClawController_.ClawMovementState_ == ClawController.ClawMovementState.Raising;
 
 		// Height check uses this enemy's local y, not the claw's own position.
-		float yValueClaw = this.transform.localPosition.y;
-		bool reachedHeight = yValueClaw > BeginDetonationClawY_;
+		float localY = this.transform.localPosition.y;
+		bool reachedHeight = localY > BeginDetonationClawY_;
 
-		switch (stateOkay)
+		switch (clawRaising)
 		{
 			case true:
 				{
@@ -598,8 +598,8 @@ public class FieldEnemyMimic : FieldEnemyBase
 					t = t / HideHeadShrinkDuration_;
 					t = Mathf.Clamp(t, 0f, 1f);
 					t = TweenExt.SmoothStep(t);
-					float swelledScale = Mathf.Lerp(hideHeadPreShrinkScale_, HideHeadPostShrinkScale_, t);
-					Utility.SetTransformUniformScale(this.transform, swelledScale);
+					float shrunkScale = Mathf.Lerp(hideHeadPreShrinkScale_, HideHeadPostShrinkScale_, t);
+					Utility.SetTransformUniformScale(this.transform, shrunkScale);
 					break;
 				}
 		}

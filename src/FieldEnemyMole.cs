@@ -147,8 +147,8 @@ public class FieldEnemyMole : FieldEnemyBase
 													   0.5f };						// MoveOutOfHole
 	protected EnemyAction digDownAction_ = null;
 		protected static float[] DigDownStateDuration_ = { 0.0f,						// Inactive
-													      DigUpStateDuration_[2],		// MoveIntoHole
-													      DigUpStateDuration_[1] };		// CloseHole
+													      DigUpStateDuration_[(int)DigUpState.MoveOutOfHole],		// MoveIntoHole
+													      DigUpStateDuration_[(int)DigUpState.OpenHole] };		// CloseHole
 	protected EnemyAction snapbackAction_ = null;
 		protected static float[] SnapbackStateDuration_ = { 0.0f,					// Inactive
 														   0.5f };					// SnappingBack
@@ -172,7 +172,7 @@ public class FieldEnemyMole : FieldEnemyBase
 	
 	protected bool digUpFiredKnockForce_ = false;
 	
-	protected Vector3[] spineBeginDeathSequenceOffsetFromHead_ = new Vector3[SpineColliderCount_];
+	protected Vector3[] spineBeginDeathSequencePos_ = new Vector3[SpineColliderCount_];
 	protected Quaternion[] spineBeginDeathSequenceRot_ = new Quaternion[SpineColliderCount_];
 	
 	protected float initHoleScale_ = 0.0f;
@@ -412,9 +412,9 @@ public class FieldEnemyMole : FieldEnemyBase
 		// Capture the positions so Mole's spines smoothly move into place
 		for(int cIndex = 0; cIndex < SpineColliderCount_; cIndex++)
 		{
-			spineBeginDeathSequenceOffsetFromHead_[cIndex] = spineCollider_[cIndex].transform.position;
-			// Stores the absolute world position (not an offset); the EnteringPosition lerp below
-			// blends from this position to the head-relative rest position.
+			spineBeginDeathSequencePos_[cIndex] = spineCollider_[cIndex].transform.position;
+			// The EnteringPosition lerp below blends from this world position to the head-relative
+			// rest position.
 			spineBeginDeathSequenceRot_[cIndex] = spineCollider_[cIndex].transform.rotation;
 		}
 	}
@@ -430,7 +430,7 @@ public class FieldEnemyMole : FieldEnemyBase
 				// All we're worrying about is the mole spine's, since the people are in the holes and the base body
 				// is not going through any form of death cycle
 				Vector3 targetPos = transform.position + spineInitPosOffsetFromHead_[cIndex];
-				spineCollider_[cIndex].transform.position = Vector3.Lerp(spineBeginDeathSequenceOffsetFromHead_[cIndex], targetPos, t);
+				spineCollider_[cIndex].transform.position = Vector3.Lerp(spineBeginDeathSequencePos_[cIndex], targetPos, t);
 				spineCollider_[cIndex].transform.rotation = Quaternion.Slerp(spineBeginDeathSequenceRot_[cIndex], Quaternion.identity, t);
 			}
 			break;

@@ -306,26 +306,26 @@ public class GameUIController : MonoBehaviour
 		GameObject failed = Utility.InstantiateAsChildOf("Effects/FX_Failed", centerTarget, true);
 		failedParticleParent_ = failed.AddComponent<AutoHideParticleParent>();
 		
-		ParticleSystem[] failedTemp = failed.GetComponentsInChildren<ParticleSystem>();
-		failedParticleChild_ = new AutoHideParticle[failedTemp.Length];
-		for(int i = 0; i < failedTemp.Length; ++i)
+		ParticleSystem[] failedParticles = failed.GetComponentsInChildren<ParticleSystem>();
+		failedParticleChild_ = new AutoHideParticle[failedParticles.Length];
+		for(int i = 0; i < failedParticles.Length; ++i)
 		{
-			failedParticleChild_[i] = failedTemp[i].gameObject.AddComponent<AutoHideParticle>();
+			failedParticleChild_[i] = failedParticles[i].gameObject.AddComponent<AutoHideParticle>();
 		}		
-		failedParticleParent_.AttachChildren(failedTemp);
+		failedParticleParent_.AttachChildren(failedParticles);
 		failedParticleParent_.Active_ = false;
 		
 		// cleared effect
 		GameObject cleared = Utility.InstantiateAsChildOf("Effects/FX_Clear", centerTarget, true);
 		clearedParticleParent_ = cleared.AddComponent<AutoHideParticleParent>();
 		
-		ParticleSystem[] clearedTemp = cleared.GetComponentsInChildren<ParticleSystem>();
-		clearedParticleChild_ = new AutoHideParticle[clearedTemp.Length];
-		for(int i = 0; i < clearedTemp.Length; ++i)
+		ParticleSystem[] clearedParticles = cleared.GetComponentsInChildren<ParticleSystem>();
+		clearedParticleChild_ = new AutoHideParticle[clearedParticles.Length];
+		for(int i = 0; i < clearedParticles.Length; ++i)
 		{
-			clearedParticleChild_[i] = clearedTemp[i].gameObject.AddComponent<AutoHideParticle>();
+			clearedParticleChild_[i] = clearedParticles[i].gameObject.AddComponent<AutoHideParticle>();
 		}		
-		clearedParticleParent_.AttachChildren(clearedTemp);
+		clearedParticleParent_.AttachChildren(clearedParticles);
 		clearedParticleParent_.Active_ = false;
 	}
 	
@@ -854,7 +854,7 @@ public class GameUIController : MonoBehaviour
 		}
 		
 		bool stateOver = false;
-		float resetOrderParamaterised = 0.0f;
+		float resetOrderProgress = 0.0f;
 		resetOrderTimer_ += Time.deltaTime;
 		if(resetOrderTimer_ >= ResetOrderStateDuration_[(int)resetOrderState_])
 		{
@@ -863,65 +863,65 @@ public class GameUIController : MonoBehaviour
 			resetOrderTimer_ = ResetOrderStateDuration_[(int)resetOrderState_];
 			stateOver = true;
 		}
-		resetOrderParamaterised = resetOrderTimer_ / ResetOrderStateDuration_[(int)resetOrderState_];
+		resetOrderProgress = resetOrderTimer_ / ResetOrderStateDuration_[(int)resetOrderState_];
 		
 		switch(resetOrderState_)
 		{
 			case ResetOrderState.SlidingOut:
-				resetOrderParamaterised = resetOrderParamaterised.SmoothStep();
+				resetOrderProgress = resetOrderProgress.SmoothStep();
 				
 				for(int i = 0; i < ClawOrder.NumEnemyElems_; ++i)
 				{
-					orderEnemyPanels_[i].transform.localPosition = Vector3.Lerp(orderEnemyPanelBasePositions_[i], orderEnemyPanelResetPositions_[i], resetOrderParamaterised);
+					orderEnemyPanels_[i].transform.localPosition = Vector3.Lerp(orderEnemyPanelBasePositions_[i], orderEnemyPanelResetPositions_[i], resetOrderProgress);
 
-					orderOutcomePanels_[i].transform.localPosition = Vector3.Lerp(orderOutcomePanelBasePositions_[i], orderOutcomePanelResetPositions_[i], resetOrderParamaterised);
+					orderOutcomePanels_[i].transform.localPosition = Vector3.Lerp(orderOutcomePanelBasePositions_[i], orderOutcomePanelResetPositions_[i], resetOrderProgress);
 					
 					// Alpha follows the panel's current y rather than time. Small box: max-alpha y
 					// -146.5, min-alpha y -163, diff -16.5. A panel at y -155 gives (-155 + 146.5)
 					// / -16.5 ≈ 0.52, so alpha ≈ 0.48. Above -146.5 alpha is 1, below -163 it is
 					// 0.
-					float multipurposeScale = (orderEnemyPanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
-					multipurposeScale = Mathf.Clamp(multipurposeScale, 0.0f, 1.0f);	
-					orderEnemyPanels_[i].alpha = 1.0f - multipurposeScale;
+					float fadeOutFraction = (orderEnemyPanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
+					fadeOutFraction = Mathf.Clamp(fadeOutFraction, 0.0f, 1.0f);	
+					orderEnemyPanels_[i].alpha = 1.0f - fadeOutFraction;
 					
-					multipurposeScale = (orderOutcomePanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
-					multipurposeScale = Mathf.Clamp(multipurposeScale, 0.0f, 1.0f);	
-					orderOutcomePanels_[i].alpha = 1.0f - multipurposeScale;
+					fadeOutFraction = (orderOutcomePanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
+					fadeOutFraction = Mathf.Clamp(fadeOutFraction, 0.0f, 1.0f);	
+					orderOutcomePanels_[i].alpha = 1.0f - fadeOutFraction;
 				}
 				for(int i = 0; i < ClawOrder.NumArrowElems_; ++i)
 				{
-					orderArrowPanels_[i].transform.localPosition = Vector3.Lerp(orderArrowPanelBasePositions_[i], orderArrowPanelResetPositions_[i], resetOrderParamaterised);
+					orderArrowPanels_[i].transform.localPosition = Vector3.Lerp(orderArrowPanelBasePositions_[i], orderArrowPanelResetPositions_[i], resetOrderProgress);
 					
-					float multipurposeScale = (orderArrowPanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
-					multipurposeScale = Mathf.Clamp(multipurposeScale, 0.0f, 1.0f);	
-					orderArrowPanels_[i].alpha = 1.0f - multipurposeScale;
+					float fadeOutFraction = (orderArrowPanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
+					fadeOutFraction = Mathf.Clamp(fadeOutFraction, 0.0f, 1.0f);	
+					orderArrowPanels_[i].alpha = 1.0f - fadeOutFraction;
 				}
 				break;
 			
 			case ResetOrderState.SlidingIn:
-				resetOrderParamaterised = resetOrderParamaterised.SmoothStep();
+				resetOrderProgress = resetOrderProgress.SmoothStep();
 				
 				for(int i = 0; i < ClawOrder.NumEnemyElems_; ++i)
 				{
-					orderEnemyPanels_[i].transform.localPosition = Vector3.Lerp(orderEnemyPanelResetPositions_[i], orderEnemyPanelBasePositions_[i], resetOrderParamaterised);
+					orderEnemyPanels_[i].transform.localPosition = Vector3.Lerp(orderEnemyPanelResetPositions_[i], orderEnemyPanelBasePositions_[i], resetOrderProgress);
 
-					orderOutcomePanels_[i].transform.localPosition = Vector3.Lerp(orderOutcomePanelResetPositions_[i], orderOutcomePanelBasePositions_[i], resetOrderParamaterised);
+					orderOutcomePanels_[i].transform.localPosition = Vector3.Lerp(orderOutcomePanelResetPositions_[i], orderOutcomePanelBasePositions_[i], resetOrderProgress);
 
-					float multipurposeScale = (orderEnemyPanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
-					multipurposeScale = Mathf.Clamp(multipurposeScale, 0.0f, 1.0f);	
-					orderEnemyPanels_[i].alpha = 1.0f - multipurposeScale;
+					float fadeOutFraction = (orderEnemyPanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
+					fadeOutFraction = Mathf.Clamp(fadeOutFraction, 0.0f, 1.0f);	
+					orderEnemyPanels_[i].alpha = 1.0f - fadeOutFraction;
 					
-					multipurposeScale = (orderOutcomePanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
-					multipurposeScale = Mathf.Clamp(multipurposeScale, 0.0f, 1.0f);	
-					orderOutcomePanels_[i].alpha = 1.0f - multipurposeScale;
+					fadeOutFraction = (orderOutcomePanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
+					fadeOutFraction = Mathf.Clamp(fadeOutFraction, 0.0f, 1.0f);	
+					orderOutcomePanels_[i].alpha = 1.0f - fadeOutFraction;
 				}
 				for(int i = 0; i < ClawOrder.NumArrowElems_; ++i)
 				{
-					orderArrowPanels_[i].transform.localPosition = Vector3.Lerp(orderArrowPanelResetPositions_[i], orderArrowPanelBasePositions_[i], resetOrderParamaterised);
+					orderArrowPanels_[i].transform.localPosition = Vector3.Lerp(orderArrowPanelResetPositions_[i], orderArrowPanelBasePositions_[i], resetOrderProgress);
 					
-					float multipurposeScale = (orderArrowPanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
-					multipurposeScale = Mathf.Clamp(multipurposeScale, 0.0f, 1.0f);	
-					orderArrowPanels_[i].alpha = 1.0f - multipurposeScale;
+					float fadeOutFraction = (orderArrowPanels_[i].transform.localPosition.y - slideOutMaxAlphaUntilY_) / slideOutDiff_;
+					fadeOutFraction = Mathf.Clamp(fadeOutFraction, 0.0f, 1.0f);	
+					orderArrowPanels_[i].alpha = 1.0f - fadeOutFraction;
 				}
 				break;
 				

@@ -58,10 +58,10 @@ public class MoleHole : MonoBehaviour
     /// <summary>
     /// Grows from closed to a scale chosen by the caller.
     /// </summary>
-    public void LerpFullyClosedToFree(float t, float initScale)
+    public void LerpFullyClosedToFree(float t, float freeScale)
     {
         t = TweenExt.EaseInOutBack(t, 0f, 1f);
-        float scale = TweenExt.OverrunLerp(ClosedScale_, initScale, t);
+        float scale = TweenExt.OverrunLerp(ClosedScale_, freeScale, t);
         SetScale(scale);
     }
 

@@ -42,10 +42,10 @@ public class PluginsController : MonoBehaviour
 	protected const string AdMobAdUnitIdAndroid_ = "YOUR_ADMOB_AD_UNIT_ID_ANDROID";
 
 	// PartyAdways
-	protected const int PartyAdwaysAddIdAndroid_ = 0;
+	protected const int PartyAdwaysAppIdAndroid_ = 0;
 	protected const string PartyAdwaysAppKeyAndroid_ = "YOUR_PARTYTRACK_APP_KEY_ANDROID";
 	protected const double PriceMicrosNormaliseDivisor_ = 1000000.0f;
-	protected const int PartyAdwaysAddIdiOS_ = 0;
+	protected const int PartyAdwaysAppIdiOS_ = 0;
 	protected const string PartyAdwaysAppKeyiOS_ = "YOUR_PARTYTRACK_APP_KEY_IOS";
 
 	public enum AdSpace
@@ -86,7 +86,7 @@ public class PluginsController : MonoBehaviour
 	private bool hasPublishActionsCached_ = false;
 	protected string _postText = string.Empty;
 	public string PathToSNSImage_ { get { return Application.persistentDataPath + "/" + _SocialNetworkScreenshotFilename; } }
-	protected static string FlurryBannerAdSpaceName_ { get { string fbasn = string.Empty; fbasn = FlurryAndroidBannerAdSpaceName_; return fbasn; } }
+	protected static string FlurryBannerAdSpaceName_ { get { return FlurryAndroidBannerAdSpaceName_; } }
 
 	protected AdfurikunUtility adfurikunUtility_;
 	protected GoogleMobileAds.Api.BannerView[] adMobBannerView = new GoogleMobileAds.Api.BannerView[AdSpaceCount_];
@@ -882,7 +882,7 @@ public class PluginsController : MonoBehaviour
 	#region PartyAdways
 	protected void InitialisePartyAdways()
 	{
-		Partytrack.start (PartyAdwaysAddIdAndroid_, PartyAdwaysAppKeyAndroid_);
+		Partytrack.start (PartyAdwaysAppIdAndroid_, PartyAdwaysAppKeyAndroid_);
 	}
 
 	protected void PartyAdwaysSendPaymentAndroid(string purchaseProductId)

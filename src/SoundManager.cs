@@ -136,10 +136,10 @@ public class SoundManager : MonoBehaviour
         name = "SoundManager";
 
 		//すでにオブジェクトがあったら壊す
-		GameObject[] obj = GameObject.FindGameObjectsWithTag(Tags.SoundManager);
+		GameObject[] soundManagers = GameObject.FindGameObjectsWithTag(Tags.SoundManager);
 		// More than one tagged object means another manager already exists, so this copy removes
 		// itself. It still adds its sources below before it is destroyed.
-		if( obj.Length > 1 ){
+		if( soundManagers.Length > 1 ){
 			Destroy( gameObject );
 		}else{
 			//シーンが変わっても破棄しない

@@ -68,9 +68,9 @@ public static class Utility
 		Color? col = Utility.GetMaterialColor(mat);
 		if(col.HasValue)
 		{
-			Color col2 = col.Value;
-			col2.a = newAlpha;
-			Utility.SetMaterialColor(mat, col2);
+			Color color = col.Value;
+			color.a = newAlpha;
+			Utility.SetMaterialColor(mat, color);
 		}		
 	}
 		
