@@ -94,8 +94,7 @@ public abstract class BossBase : MonoBehaviour
 		cauldronType_ = cauldronType;
 		
 		animator_ = transform.Find("BossRoot/HalfBody").GetComponent<Animator>();
-		MeshRenderer[] renderers = GetComponentsInChildren<MeshRenderer>();
-		backgroundImages_ = renderers;
+		backgroundImages_ = GetComponentsInChildren<MeshRenderer>();
 
 		SetupCauldron();
 		SetupChargeParticles();

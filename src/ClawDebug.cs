@@ -88,9 +88,8 @@ public class ClawDebug : MonoBehaviour
 				debugMenuOpen_ = !debugMenuOpen_;
 			}	
 			
-			DebugType debugTypes = DebugType.DebugTypes;
 			// DebugTypes is the count sentinel, here 3, which matches the three entries.
-			for ( int i = 0; i < (int)debugTypes; ++i )
+			for ( int i = 0; i < (int)DebugType.DebugTypes; ++i )
 			{
 				if ( GUILayout.Button( DebugData_[i].name_, GUILayout.Width(0.4f*Screen.width), GUILayout.Height(dpScale*Screen.height)) )
 				{

@@ -345,7 +345,7 @@ public class ClawGameMain : MonoBehaviour
 		// Spawn the sound manager if none exists yet.
 		if( null == SoundManager.Instance )
 		{
-			GameObject soundGo = Instantiate( Resources.Load( "System/SoundManager" ) ) as GameObject;
+			Instantiate( Resources.Load( "System/SoundManager" ) );
 		}
 
 		// Spawn new level managers, and initialise.

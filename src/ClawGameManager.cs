@@ -727,13 +727,13 @@ public class ClawGameManager : MonoBehaviour
 		menuController_.CachedFirstTimeUnlockedForStageClearedScreen( false );
 		int stage = (int) lastStage_;
 
-		int targetScore = ClawStage.StageTypeData_[( int ) stage].targetScore_;
+		int targetScore = ClawStage.StageTypeData_[stage].targetScore_;
 		bool scoreClearsStage = ClawRank.DetermineIfScoreSufficientToClearStage( totalScore, targetScore );
 		if( scoreClearsStage )                                                                            
 		{
 			ClawSaveManager.SetSaveableType( ClawSaveManager.SaveableType.ClearedStage,			true, stage );
 
-			if( !ClawStage.StageTypeData_[( int ) stage].orderStage_ )
+			if( !ClawStage.StageTypeData_[stage].orderStage_ )
 			{
 				// Unlocks the next stage by enum order; order stages skip this step. A world
 				// unlock uses stage + 2, which depends on how StageType is ordered.
@@ -748,7 +748,7 @@ public class ClawGameManager : MonoBehaviour
 				}
 			}
 
-			if( ClawStage.StageTypeData_[( int ) stage].clearToUnlockNewWorld_ )
+			if( ClawStage.StageTypeData_[stage].clearToUnlockNewWorld_ )
 			{
 				ClawStage.StageType worldToUnlock = (ClawStage.StageType) (stage + 2);
 
@@ -758,9 +758,9 @@ public class ClawGameManager : MonoBehaviour
 				}
 			}
 
-			if( ClawStage.StageTypeData_[( int ) stage].worldClearAchievement_ )
+			if( ClawStage.StageTypeData_[stage].worldClearAchievement_ )
 			{
-				ClawAchievements.UnlockAchievement( ClawStage.StageTypeData_[(int) stage].world_, true );
+				ClawAchievements.UnlockAchievement( ClawStage.StageTypeData_[stage].world_, true );
 			}
 		}
 

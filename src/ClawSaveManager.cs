@@ -92,9 +92,7 @@ public static class ClawSaveManager {
 
 	public static bool CheckSaveDataExists() {
 		// Missing key falls back to cheatValue_ false, so a fresh install reads as having no save.
-		var saveDataExists = (bool) GetSaveableType(SaveableType.SaveDataExists);
-
-		return saveDataExists;
+		return (bool) GetSaveableType(SaveableType.SaveDataExists);
 	}
 
 	public static string GetKeyForSaveableType(SaveableType saveableType, int elem = 0) {
@@ -242,10 +240,9 @@ public static class ClawSaveManager {
 	/// </summary>
 	private static void SetArrayList(string key, ArrayList value) {
 		//Store all elements as one comma-separated string
-		ArrayList valueArray = value;
-		string[] values = new string[valueArray.Count];
-		for (int i = 0; i < valueArray.Count; i++)
-			values[i] = valueArray[i].ToString();
+		string[] values = new string[value.Count];
+		for (int i = 0; i < value.Count; i++)
+			values[i] = value[i].ToString();
 		EncryptedPlayerPrefs.SetString(key, String.Join(",", values));
 	}
 

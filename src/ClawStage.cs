@@ -635,9 +635,7 @@ public static class ClawStage
 		// Unlock state for a world is read from the saved flag of its first stage, indexed by the
 		// stage enum's integer value. The cast to bool assumes the save manager returns a boxed
 		// bool for this saveable type.
-		bool isUnlocked = (bool)ClawSaveManager.GetSaveableType(ClawSaveManager.SaveableType.UnlockedStage, (int)unlockStageType);
-		
-		return isUnlocked;
+		return (bool)ClawSaveManager.GetSaveableType(ClawSaveManager.SaveableType.UnlockedStage, (int)unlockStageType);
 	}
 	
 	/// <summary>

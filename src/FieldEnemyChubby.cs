@@ -727,8 +727,6 @@ public class FieldEnemyChubby : FieldEnemyBase
     /// </summary>
     protected FieldEnemyBase SelectNewEnemyTarget()
     {
-        FieldEnemyBase selection = null;
-
         List<FieldEnemyBase> legalTargets = new List<FieldEnemyBase>();
         foreach (FieldEnemyBase enemyCandidate in gameMain_.FieldEnemies_)
         {
@@ -754,8 +752,7 @@ public class FieldEnemyChubby : FieldEnemyBase
             return null;
 
         int randomChoice = UnityEngine.Random.Range(0, legalTargets.Count);
-        selection = legalTargets[randomChoice];
-        return selection;
+        return legalTargets[randomChoice];
     }
     protected override string HeadLayerName()
     {

@@ -367,8 +367,7 @@ public class FieldEnemyMimic : FieldEnemyBase
 						// Drop-off band width equals ExplosionStartMagDropOffRadius_ (1.5),
 						// matching ExplosionRadius_ - 1.5 only while ExplosionRadius_ is 3; e.g.
 						// distance 2.25 gives t = 0.5 and magnitude 7.5.
-						float denominator = ExplosionStartMagDropOffRadius_;
-						float t = (distance - ExplosionStartMagDropOffRadius_) / denominator;
+						float t = (distance - ExplosionStartMagDropOffRadius_) / ExplosionStartMagDropOffRadius_;
 						magnitude = Mathf.Lerp(ExplosionMagnitude_, 0f, t);
 					}
 

@@ -451,8 +451,7 @@ public class FieldEnemySpring : FieldEnemyBase
 
     virtual protected void SetJumpRecoverTarget()
     {
-        float prevRot = transform.eulerAngles.y;
-        jumpRecoverRotTarget_ = Quaternion.Euler(0, prevRot, 0);
+        jumpRecoverRotTarget_ = Quaternion.Euler(0, transform.eulerAngles.y, 0);
     }
 
     protected void JumpRecoverOnFinished()

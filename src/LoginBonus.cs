@@ -14,10 +14,7 @@ public static class LoginBonus
     {
         // Uses the UTC date, so the bonus day changes at UTC midnight, not at the player's local
         // midnight.
-        System.DateTime currentDate = System.DateTime.UtcNow;
-        System.DateTime simpleDate = currentDate.Date;
-        
-        return simpleDate;
+        return System.DateTime.UtcNow.Date;
     }
     
     public static bool ReceivedTodaysLoginBonus()

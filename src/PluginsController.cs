@@ -116,13 +116,9 @@ public class PluginsController : MonoBehaviour
 
 	protected void InitialiseGPGS()
 	{
-		bool enableSavedGames = false;
-		bool requestOfflineAccess = false;
-		bool forceToken = false;
-
-		enableSavedGames = true;
-		requestOfflineAccess = true;
-		forceToken = true;
+		bool enableSavedGames = true;
+		bool requestOfflineAccess = true;
+		bool forceToken = true;
 		PlayGameServices.enableDebugLog (true);
 
 		// add event handlers
@@ -471,13 +467,9 @@ public class PluginsController : MonoBehaviour
 
 	public void FacebookUpdateButtonLabel()
 	{
-		bool readPermission = false;
-		bool publishPermission = false;
-		bool publishActions = false;
-		
-		readPermission = FacebookAndroid.getSessionPermissions().Contains("email");
-		publishPermission = FacebookAndroid.getSessionPermissions().Contains("publish_stream");
-		publishActions = FacebookAndroid.getSessionPermissions().Contains("publish_actions");
+		bool readPermission = FacebookAndroid.getSessionPermissions().Contains("email");
+		bool publishPermission = FacebookAndroid.getSessionPermissions().Contains("publish_stream");
+		bool publishActions = FacebookAndroid.getSessionPermissions().Contains("publish_actions");
 		
 		UpdateFacebookText(readPermission, publishPermission, publishActions);
 	}
@@ -581,18 +573,12 @@ public class PluginsController : MonoBehaviour
 
 	public bool IsUserLoggedIntoTwitter()
 	{
-		bool userLoggedIntoTwitter = false;
-		userLoggedIntoTwitter = TwitterCombo.isLoggedIn ();
-		
-		return userLoggedIntoTwitter;
+		return TwitterCombo.isLoggedIn ();
 	}
 	
 	public string UserLoggedInTwitterUsername()
 	{
-		string twitterUsername = string.Empty;
-		twitterUsername = TwitterCombo.loggedInUsername ();
-
-		return twitterUsername;
+		return TwitterCombo.loggedInUsername ();
 	}
 
 	
@@ -652,9 +638,7 @@ public class PluginsController : MonoBehaviour
 
 	public void TakeSNSScreenshot()
 	{
-		string screenshotName = _SocialNetworkScreenshotFilename;
-	
-		Application.CaptureScreenshot(screenshotName);
+		Application.CaptureScreenshot(_SocialNetworkScreenshotFilename);
 	}
 
 	#region Flurry
@@ -740,7 +724,7 @@ public class PluginsController : MonoBehaviour
 	protected void InitialiseAdfurikun()
 	{
 		GameObject utilGameObject = GameObject.Instantiate(Resources.Load("Adfurikun/AdfurikunUtility")) as GameObject;
-		adfurikunUtility_ = (AdfurikunUtility)(utilGameObject.GetComponent<AdfurikunUtility>());
+		adfurikunUtility_ = utilGameObject.GetComponent<AdfurikunUtility>();
 		utilGameObject.name = "AdfurikunUtility";
 	}
 
@@ -786,8 +770,7 @@ public class PluginsController : MonoBehaviour
 	#region AdMob
 	protected void InitialiseAdMob()
 	{
-		string adUnitID = string.Empty;
-		adUnitID = AdMobAdUnitIdAndroid_;
+		string adUnitID = AdMobAdUnitIdAndroid_;
 		
 		for (int adSpace = 0; adSpace < AdSpaceCount_; ++adSpace)
 		{
@@ -843,9 +826,7 @@ public class PluginsController : MonoBehaviour
 
 	protected AdSystemType GetCurrentAdSystemType()
 	{
-		AdSystemType currentAdSystemType = AdSystemType.AdMob;
-		
-		return currentAdSystemType;
+		return AdSystemType.AdMob;
 	}
 
 	public void FetchAndDisplayAd(AdSpace adSpace)

@@ -55,9 +55,7 @@ public class SpriteSoftener : MonoBehaviour {
 		}
 		
 		float currentScale = 0f;
-		float tweenPos = 0f;
-		
-		tweenPos = _softTimer / _SoftDuration;
+		float tweenPos = _softTimer / _SoftDuration;
 		
 		// First half runs from -ScaleFactor to +ScaleFactor, second half back again, each eased;
 		// for example ScaleFactor 0.1 swings scale between 0.9 and 1.1 times a base of one.

@@ -139,8 +139,7 @@ public class VolcanoRock : MonoBehaviour
     protected void CreateRockShadow()
     {
         Object shadowResource = Resources.Load( "GameActors/Enemy/RockShadow" );
-        GameObject rockShadow = Instantiate( shadowResource ) as GameObject;
-        shadow_ = rockShadow;
+        shadow_ = Instantiate( shadowResource ) as GameObject;
         // Parented to the rock's parent so the rock's spin and scale never carry over to the
         // shadow.
         shadow_.transform.parent = transform.parent;
