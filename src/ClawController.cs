@@ -60,7 +60,7 @@ public class ClawController : MonoBehaviour
 	protected float stateTimer_;
 	protected Vector3 homePos_ = Vector3.zero;
 	protected Vector3 clawPos_ = Vector3.zero;
-	protected int armHP_ = 100;
+	protected int armHP_ = ClawGameManager.MaxArmHP_;
 
 	// D-pad.
 	protected bool upPressed_;

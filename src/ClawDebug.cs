@@ -106,7 +106,7 @@ public class ClawDebug : MonoBehaviour
 	{
 		// Forty-two stage slots are unlocked without saving each one; the save happens once in
 		// Flush.
-		for ( int iStage = 0; iStage < 42; ++iStage )
+		for ( int iStage = 0; iStage < (int)ClawStage.StageType.StageTypes; ++iStage )
 		{
 			ClawSaveManager.SetSaveableType( ClawSaveManager.SaveableType.UnlockedStage, true, iStage, false );
 		}

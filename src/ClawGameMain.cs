@@ -46,7 +46,7 @@ public class ClawGameMain : MonoBehaviour
 	public ClawController ClawController_ { get { return clawController_; } }
 
 	// Stage status.
-	protected BoxCollider[] stageWalls_ = new BoxCollider[ 4 ];
+	protected BoxCollider[] stageWalls_ = new BoxCollider[ (int) Defines.StageWall.StageWalls ];
 	protected StageProgressState StageProgressState_
 	{
 		get { return stageProgressState_; }
@@ -67,7 +67,7 @@ public class ClawGameMain : MonoBehaviour
 			);
 		}
 	}
-	protected int armHP_ = 100;
+	protected int armHP_ = ClawGameManager.MaxArmHP_;
 	public int ArmHP_ { get { return armHP_; } }
 	protected int targetScore_;
 	protected float countdownTimer_;
@@ -91,8 +91,8 @@ public class ClawGameMain : MonoBehaviour
 	public int MaxSceneEnemyCount_ { set { maxSceneEnemyCount_ = value; } }
 
 	// Order.
-	protected FieldEnemyBase.EnemyType[] upcomingOrders_ = new FieldEnemyBase.EnemyType[ 5 ];
-	protected ClawOrder.ClawOrderState[] orderStates_ = new ClawOrder.ClawOrderState[ 5 ];
+	protected FieldEnemyBase.EnemyType[] upcomingOrders_ = new FieldEnemyBase.EnemyType[ ClawOrder.MaxOrderLength_ ];
+	protected ClawOrder.ClawOrderState[] orderStates_ = new ClawOrder.ClawOrderState[ ClawOrder.MaxOrderLength_ ];
 	protected int orderCounter_;
 	protected int orderLength_;
 	protected bool orderRuined_;
@@ -334,7 +334,7 @@ public class ClawGameMain : MonoBehaviour
 	#region Setup Steps.
 	protected void AttachParts()
 	{
-		for( int wallCounter = 0; wallCounter < 4; wallCounter++ )
+		for( int wallCounter = 0; wallCounter < (int) Defines.StageWall.StageWalls; wallCounter++ )
 		{
 			stageWalls_[ wallCounter ] = GameObject.Find( Defines.StageWallNames_[ wallCounter ] ).GetComponent<BoxCollider>();
 		}
@@ -527,7 +527,7 @@ public class ClawGameMain : MonoBehaviour
 	public bool TransformRingOut( Transform compTransform )
 	{
 		bool ringedOut = false;
-		for( int dirCt = 0; dirCt < 4; dirCt++ )
+		for( int dirCt = 0; dirCt < (int) Defines.StageWall.StageWalls; dirCt++ )
 		{
 			Defines.StageWall curDirection = (Defines.StageWall) dirCt;
 			if( TransformRingOutInDirection( compTransform, curDirection ) )
@@ -578,7 +578,7 @@ public class ClawGameMain : MonoBehaviour
 		// Replaces the array reference, so the UI receives the new array each time it is
 		// regenerated.
 		upcomingOrders_ = ClawOrder.GenerateOrder( clawStage, initialEnemyList, potentialEnemyList );
-		for( int orderCt = 0; orderCt < 5; orderCt++ )
+		for( int orderCt = 0; orderCt < ClawOrder.MaxOrderLength_; orderCt++ )
 		{
 			orderStates_[ orderCt ] = ClawOrder.ClawOrderState.Incomplete;
 			if( upcomingOrders_[ orderCt ] != FieldEnemyBase.EnemyType.Undefined )
@@ -636,7 +636,7 @@ public class ClawGameMain : MonoBehaviour
 	protected void CleanOrderData()
 	{
 		orderCounter_ = 0;
-		for( int k = 0; k < 5; k++ )
+		for( int k = 0; k < ClawOrder.MaxOrderLength_; k++ )
 		{
 			upcomingOrders_[ k ] = FieldEnemyBase.EnemyType.Undefined;
 		}
@@ -696,7 +696,7 @@ public class ClawGameMain : MonoBehaviour
 			// Health decreases.
 			armHP_ -= damage;
 			armReceivedDamage_ += damage;
-			armHP_ = Mathf.Clamp( armHP_, 0, 100 );
+			armHP_ = Mathf.Clamp( armHP_, ClawGameManager.MinArmHP_, ClawGameManager.MaxArmHP_ );
 			
 			// Arm Health updates.
 			ClawController_.SetHP( armHP_, true );
@@ -828,7 +828,7 @@ public class ClawGameMain : MonoBehaviour
 		
 		// Scans 13 types by index, which assumes SpawnRate_ has at least 13 entries that line up
 		// with EnemyType values.
-		for( int c = 0; c < 13; c++ )
+		for( int c = 0; c < (int) FieldEnemyBase.EnemyType.EnemyTypes; c++ )
 		{
 			if( sceneData_.SpawnRate_[ c ] > 0 )
 			{
@@ -990,9 +990,9 @@ public class ClawGameMain : MonoBehaviour
 			sumSpawnRates += sceneData_.SpawnRate_[ (int) et ];
 		}
 		
-		float[] probabilitySplit = new float[ 13 ];
+		float[] probabilitySplit = new float[ (int) FieldEnemyBase.EnemyType.EnemyTypes ];
 		float percentCheck = 0f;
-		for( int j = 0; j < 13; j++ )
+		for( int j = 0; j < (int) FieldEnemyBase.EnemyType.EnemyTypes; j++ )
 		{
 			// For the types that spawn, Determine what %age of the whole does the spawn rate correspond to.
 			// Otherwise, set to zero regardless.
@@ -1017,7 +1017,7 @@ public class ClawGameMain : MonoBehaviour
 
 		// Cumulative walk over the 13 slots. The first slot whose running sum reaches the roll
 		// wins, which assumes RandomPercentage returns a value on the same 0 to 100 scale.
-		for( int j = 0; j < 13; j++ )
+		for( int j = 0; j < (int) FieldEnemyBase.EnemyType.EnemyTypes; j++ )
 		{
 			percentSample += probabilitySplit[ j ];
 			if( randomPercent <= percentSample )

@@ -433,7 +433,7 @@ public class ClawGameManager : MonoBehaviour
 		// The basic-rules tutorial always wins; the first-boss tutorial appears only on stage M1_4
 		// once the basic tutorial has been seen.
 		if( !experiencedForcedTutorial ) { tutorialType_ = TutorialType.BasicRules; }
-		else if( !experiencedFirstBossTutorial && currentStage_ == ClawStage.StageType.M1_4 ) { tutorialType_ = TutorialType.FirstBoss; }
+		else if( !experiencedFirstBossTutorial && currentStage_ == BalanceDefines.BossTutorialDisplayStage_ ) { tutorialType_ = TutorialType.FirstBoss; }
 
 		if( tutorialType_ != TutorialType.Undefined )
 		{
@@ -769,14 +769,14 @@ public class ClawGameManager : MonoBehaviour
 
 		// Rank id 5 gives a one-time bonus of 2 kits per stage. If that would pass 999 kits,
 		// nothing is given and the bonus stays unclaimed for a later clear.
-		if( 5 == achievedRankId )
+		if( ClawRank.RankCount_ == achievedRankId )
 		{
 			bool receivedLastRankBonus = (bool)ClawSaveManager.GetSaveableType( ClawSaveManager.SaveableType.ReceivedTopRankBonusRepairKit, stage );
 
 			// If repair kit limit not yet reached
-			if( !receivedLastRankBonus && CanAddRepairKits( 2 ) )
+			if( !receivedLastRankBonus && CanAddRepairKits( BalanceDefines.RepairKitBonusCountForReachingTopRank_ ) )
 			{
-				AddRepairKits( 2 );
+				AddRepairKits( BalanceDefines.RepairKitBonusCountForReachingTopRank_ );
 				ClawSaveManager.SetSaveableType( ClawSaveManager.SaveableType.ReceivedTopRankBonusRepairKit, true, stage );
 				stageClearRepairKitBonus_ = true;
 			}

@@ -98,7 +98,7 @@ public class ClawMenuController : MonoBehaviour {
 	protected bool firstTitleAdDisplay_ = true;
 
 	//Stage cleared page:
-	protected UISprite[] clearedRankStars_			= new UISprite[5];
+	protected UISprite[] clearedRankStars_			= new UISprite[ClawRank.RankCount_];
 	protected UILabel clearedBossQuoteLabel_		= null;
 	protected UILabel scoreContentLabel_			= null;
 	protected UILabel scoreContentValuesLabel_		= null;
@@ -183,7 +183,7 @@ public class ClawMenuController : MonoBehaviour {
 
 		// Page index 2 is StageCleared in the MenuState order. Likewise 1 is StageSelect, 3 is
 		// LoadingScreen and 4 is Options.
-		for ( int i = 0; i < 5; ++i )
+		for ( int i = 0; i < ClawRank.RankCount_; ++i )
 		{
 			clearedRankStars_[i] = menuPages_[2].transform.Find( ( i + 1 ) + " Sprite(Star)" ).
 			GetComponent<UISprite>();
@@ -201,11 +201,11 @@ public class ClawMenuController : MonoBehaviour {
 
 		// 6 worlds of 7 stages fill 42 flat slots. Index = world*7 + stage, for example world 2,
 		// stage 3 is 1*7+2 = 9.
-		for ( int i = 0; i < 6; ++i )
+		for ( int i = 0; i < (int)ClawStage.WorldType.WorldTypes; ++i )
 		{
 			worldTransforms_[i] = menuPages_[1].transform.Find( "World" + ( i + 1 ) );
 
-			for ( int j = 0; j < 7; ++j )
+			for ( int j = 0; j < ClawStage.StagesPerWorld_; ++j )
 			{
 				stageSelectIcons_[stageIndex] = worldTransforms_[i].Find( "Stage" + ( j + 1 ) ).
 				gameObject;
@@ -224,7 +224,7 @@ public class ClawMenuController : MonoBehaviour {
 				stageSelectNewIcons_[stageIndex]			= stageSelectIcons_[stageIndex].transform.Find( "Label(NEW)" ).GetComponent<UILabel>();
 				stageSelectStageNameLabels_[stageIndex]	= stageSelectIcons_[stageIndex].transform.Find( "Label(Name)" ).GetComponent<UILabel>();
 
-				for ( int k = 0; k < 5; ++k )
+				for ( int k = 0; k < ClawRank.RankCount_; ++k )
 				{
 					stageSelectRankStars_[stageIndex, k] = stageSelectIcons_[stageIndex].transform.Find( ( k + 1 ) + " Star" ).GetComponent<UISprite>();
 				}
@@ -443,12 +443,12 @@ public class ClawMenuController : MonoBehaviour {
 	protected const float stageSelectLeftRightAlphaFadeDuration_ = 0.25f;
 
 	protected ClawStage.WorldType displayingWorld_;
-	protected UISprite[,] stageSelectRankStars_					= new UISprite[42, 5];
-	protected GameObject[] stageSelectIcons_					= new GameObject[42];
-	protected GameObject[] stageSelectRoadIcon_					= new GameObject[42];
-	protected UILabel[] stageSelectNewIcons_					= new UILabel[42];
-	protected UILabel[] stageSelectStageNameLabels_				= new UILabel[42];
-	protected Transform[] worldTransforms_						= new Transform[6];
+	protected UISprite[,] stageSelectRankStars_					= new UISprite[(int)ClawStage.StageType.StageTypes, ClawRank.RankCount_];
+	protected GameObject[] stageSelectIcons_					= new GameObject[(int)ClawStage.StageType.StageTypes];
+	protected GameObject[] stageSelectRoadIcon_					= new GameObject[(int)ClawStage.StageType.StageTypes];
+	protected UILabel[] stageSelectNewIcons_					= new UILabel[(int)ClawStage.StageType.StageTypes];
+	protected UILabel[] stageSelectStageNameLabels_				= new UILabel[(int)ClawStage.StageType.StageTypes];
+	protected Transform[] worldTransforms_						= new Transform[(int)ClawStage.WorldType.WorldTypes];
 	protected UILabel stageSelectRepairKitsLabel_				= null;
 	protected UISlider stageSelectLifeGauge_					= null;
 	protected bool updatingLifeGaugeContinuous_					= false;
@@ -505,7 +505,7 @@ public class ClawMenuController : MonoBehaviour {
 			displayingWorld_ = switchingWorldsLeftWorld_;
 		}
 
-		for ( int i = 0; i < 6; ++i )
+		for ( int i = 0; i < (int)ClawStage.WorldType.WorldTypes; ++i )
 		{
 			ClawStage.WorldType world = (ClawStage.WorldType)i;
 			// Only the worlds taking part in the pan stay active. The others are hidden during it.
@@ -599,7 +599,7 @@ public class ClawMenuController : MonoBehaviour {
 	{
 		RefreshEnabledWorldSelectButtons( instant );
 
-		for ( int i = 0; i < 6; ++i )
+		for ( int i = 0; i < (int)ClawStage.WorldType.WorldTypes; ++i )
 		{
 			ClawStage.WorldType world = (ClawStage.WorldType)i;
 			worldTransforms_[i].gameObject.SetActive( displayingWorld_ == world );
@@ -706,7 +706,7 @@ public class ClawMenuController : MonoBehaviour {
 	/// </summary>
 	public void RefreshStageSelectScreen()
 	{
-		for ( int i = 0; i < 42; ++i )
+		for ( int i = 0; i < (int)ClawStage.StageType.StageTypes; ++i )
 		{
 			bool stageUnlocked = (bool)ClawSaveManager.GetSaveableType( ClawSaveManager.SaveableType.UnlockedStage, i );
 			stageSelectIcons_[i].SetActive( stageUnlocked );
@@ -722,7 +722,7 @@ public class ClawMenuController : MonoBehaviour {
 				int targetScore = ClawStage.StageTypeData_[i].targetScore_;
 				int rankAchieved = ClawRank.DetermineRankFromAchievedScoreAndTargetScore( achievedScore, targetScore, stageCleared );
 
-				for ( int j = 0; j < 5; ++j )
+				for ( int j = 0; j < ClawRank.RankCount_; ++j )
 				{
 					// Rank n fills the first n stars. For example, rank 3 fills stars 0 to 2 and
 					// leaves 3 and 4 empty.
@@ -801,7 +801,7 @@ public class ClawMenuController : MonoBehaviour {
 		// Passes true for cleared, because this page only shows after a clear.
 		int rankAchieved = ClawRank.DetermineRankFromAchievedScoreAndTargetScore( totalScoreCached_, targetScore, true );
 
-		for ( int i = 0; i < 5; ++i )
+		for ( int i = 0; i < ClawRank.RankCount_; ++i )
 		{
 			if ( rankAchieved > i )
 			{
@@ -994,7 +994,7 @@ public class ClawMenuController : MonoBehaviour {
 			{
 				// World values 0..5 map to six worlds. A value of 5, the sixth world, has no world
 				// to pan to.
-				bool clearedFinalWorld = ( 6 == ( (int)clearedWorldTypeCached_ + 1 ) );
+				bool clearedFinalWorld = ( (int)ClawStage.WorldType.WorldTypes == ( (int)clearedWorldTypeCached_ + 1 ) );
 
 				if ( clearedFinalWorld )
 				{

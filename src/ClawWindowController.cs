@@ -93,7 +93,7 @@ public class ClawWindowController : MonoBehaviour {
 	protected static readonly Color EmptyStarColor_ = Utility.ColorFromRGB255(116,116,116);
 	protected static readonly Color FilledStarColor_ = Color.white;
 	
-	protected static readonly Vector3 GameOverCountdownSpriteStartScale_ = new Vector3(5.0f, 5.0f, 1);
+	protected static readonly Vector3 GameOverCountdownSpriteStartScale_ = new Vector3(GameOverCountdownSpriteStartSize_, GameOverCountdownSpriteStartSize_, 1);
 	protected static readonly Vector3 GameOverCountdownSpriteNormalScale_ = new Vector3(1, 1, 1);
 	
 	protected const float BringInDuration_ = 0.25f;
@@ -257,7 +257,7 @@ public class ClawWindowController : MonoBehaviour {
 		stageName_ = transform.Find("Top/2 Stage Select/Stage Select").GetComponent<UILabel>();
 		timeLimitLabel_ = transform.Find("Top/2 Stage Select/1_TimeLimitLabel").GetComponent<UILabel>();
 		bestScoreLabel_ = transform.Find("Top/2 Stage Select/2_TargetScoreLabel").GetComponent<UILabel>();
-		for (int i = 0; i < 5; ++i) {
+		for (int i = 0; i < ClawRank.RankCount_; ++i) {
 			bestRankStarSprites_[i] = transform.Find("Top/2 Stage Select/Star/Sprite" + i.ToString()).GetComponent<UISprite>();
 		}
 		
@@ -505,7 +505,7 @@ public class ClawWindowController : MonoBehaviour {
 		stageName_.text = ClawStage.GetStageDisplayName(referencingStageType_, ClawStage.StageDisplayNameType.Window);
 		timeLimitLabel_.text = Localization.Get("StageInfo01") + ": " + ClawStage.StageTypeData_[stageType].timeLimit_.ToString() + Localization.Get("StageInfo07");
 		bestScoreLabel_.text = Localization.Get("StageInfo02") + ": " + bestScore.ToString();
-		for (int i = 0; i < 5; ++i) {
+		for (int i = 0; i < ClawRank.RankCount_; ++i) {
 			if (rankAchieved > i) {
 				bestRankStarSprites_[i].color = FilledStarColor_;
 			} else {
@@ -729,7 +729,7 @@ public class ClawWindowController : MonoBehaviour {
 		} else {
 			// show received a bonus message
 			loginBonusMessage = Localization.Get("LoginBonus01");
-			ClawGameManager.Instance_.AddRepairKits(5);
+			ClawGameManager.Instance_.AddRepairKits(LoginBonus.LoginBonusRepairKits_);
 			LoginBonus.AddTodaysLoginBonusToRecord();
 			ClawSaveManager.Flush();
 			
@@ -770,8 +770,7 @@ public class ClawWindowController : MonoBehaviour {
 
 		ClawStage.StageType lastStage = ClawGameManager.Instance_.LastStage_;
 		snsCommentLabel_.text = ConstructDefaultSNSComment();
-		// 110 must match the limit checked in VerifySNSMessageLength.
-		snsLimitLabel_.text = Localization.Get("SNSCharacterLimit") + 110.ToString();
+		snsLimitLabel_.text = Localization.Get("SNSCharacterLimit") + PluginsController.SNSCommentLengthLimit_.ToString();
 		loadScreenshot_.LoadScreenshot(PluginsController.Instance_.PathToSNSImage_);
 	}
 	
@@ -783,7 +782,7 @@ public class ClawWindowController : MonoBehaviour {
 		ClawStage.WorldType clearedWorldType = ClawMenuController.Instance_.ClearedWorldTypeCached_;
 		// True when the cleared world index is 5, the sixth world. Otherwise the message shows the
 		// next world numbers, for example index 1 gives "2" and "3".
-		bool wasAllClear = (6 == (int)clearedWorldType + 1);
+		bool wasAllClear = ((int)ClawStage.WorldType.WorldTypes == (int)clearedWorldType + 1);
 		if (wasAllClear) {
 			stageClearLabel_.text = Localization.Get("AllClear01");
 		} else {
@@ -799,7 +798,7 @@ public class ClawWindowController : MonoBehaviour {
 	
 	protected void RefreshRepairPresent() {
 		int currentRepairKits = ClawGameManager.Instance_.RepairKitCount_;
-		int repairKitsGained = 2;
+		int repairKitsGained = BalanceDefines.RepairKitBonusCountForReachingTopRank_;
 		// The page shows the count before the present, assuming the 2 kits have already been
 		// added. For example, 9 kits now shows ×7 → 9.
 		int repairKitsBeforePresent = currentRepairKits - repairKitsGained;
@@ -1135,7 +1134,7 @@ public class ClawWindowController : MonoBehaviour {
 	protected void VerifySNSMessageLength() {
 		int messageLength = SNSInputText_.Length;
 		// The post button stays enabled up to 110 characters, the limit shown on the SNS page.
-		snsPostButton_.isEnabled = messageLength <= 110;
+		snsPostButton_.isEnabled = messageLength <= PluginsController.SNSCommentLengthLimit_;
 	}
 	
 	public void OnSubmitSNSInput () {
@@ -1271,7 +1270,7 @@ public class ClawWindowController : MonoBehaviour {
 	protected UILabel stageName_;
 	protected UILabel timeLimitLabel_;
 	protected UILabel bestScoreLabel_;
-	protected UISprite[] bestRankStarSprites_ = new UISprite[5];
+	protected UISprite[] bestRankStarSprites_ = new UISprite[ClawRank.RankCount_];
 	
 	protected int showingTutorialSubpage_;
 	protected UIPanel[] tutorialSubpages_ = new UIPanel[TutorialSubpageCount_];

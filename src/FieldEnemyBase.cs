@@ -872,7 +872,7 @@ public abstract class FieldEnemyBase : MonoBehaviour {
 	protected void FixedUpdateFallHelp() {
 		if(UsesFallHelp_) {
 			// This loop assumes the first four StageWall values are the four stage edges.
-			for(int i = 0; i < 4; i++) {
+			for(int i = 0; i < (int)Defines.StageWall.StageWalls; i++) {
 				Defines.StageWall wall = (Defines.StageWall)i;
 				
 				float mod = RingOutFallJudgementModLeftRight_;

@@ -185,7 +185,7 @@ public class FieldEnemyChubby : FieldEnemyBase
                         StartHeadInOutRevertingMass();
                         // Zero angular drag while the head is in lets the body roll freely;
                         // head-out restores the drag saved in OverrideAwake.
-                        rigidbody.angularDrag = 0f;
+                        rigidbody.angularDrag = HeadRigidbodyMinimumAngularDrag_;
                         StartHeadInWaitingToBeNotGrabbableTimer();
                         break;
                     case HeadState.Out:

@@ -10,7 +10,7 @@ public class FieldEnemyDecap : FieldEnemyBase
 	public Rigidbody StartWithHeadAttachedPoint_ = null;
 	
 	protected const int NumChainLinks_ = 12;
-	protected const int DeathDisappearParts_ = 12 + 1;
+	protected const int DeathDisappearParts_ = NumChainLinks_ + 1;
 	protected const float DeathDisappearingDuration_ = 1.5f;
 	protected const float DeathDisappearingPerPartDuration_ = DeathDisappearingDuration_ / (float)DeathDisappearParts_;
 	protected const float WaitForGrabLockAccessDuration_ = 1.0f;
@@ -28,7 +28,7 @@ public class FieldEnemyDecap : FieldEnemyBase
 	protected ConfigurableJoint[] chainLink_ = new ConfigurableJoint[NumChainLinks_];
 	protected Vector3[] chainLinkInitialPos_ = new Vector3[NumChainLinks_];
 	protected Quaternion[] chainLinkInitialRot_ = new Quaternion[NumChainLinks_];
-	protected BoxCollider[] stageWalls_ = new BoxCollider[4];
+	protected BoxCollider[] stageWalls_ = new BoxCollider[(int)Defines.StageWall.StageWalls];
 	
 	protected static readonly Vector3 StartWithHeadAttachedHeadOffset_ = 1.0f  * Vector3.up;
 	protected static readonly Vector3 StartWithHeadAttachedBodyOffset_ = -0.62f * Vector3.up;
@@ -110,7 +110,7 @@ public class FieldEnemyDecap : FieldEnemyBase
 			chainLinkInitialRot_[i] = chainLink_[i].transform.rotation;
 		}
 		
-		for( int i = 0; i != 4; ++i )
+		for( int i = 0; i != (int)Defines.StageWall.StageWalls; ++i )
 		{
 			stageWalls_[i] = GameObject.Find( Defines.StageWallNames_[i]).GetComponent<BoxCollider>();
 		}
@@ -471,7 +471,7 @@ public class FieldEnemyDecap : FieldEnemyBase
 			return;
 		}
 		
-		int stageWalls = 4;
+		int stageWalls = (int)Defines.StageWall.StageWalls;
 		
 		bool[] ringOut = new bool[ stageWalls ];
 		int totalRingOuts = 0;

@@ -386,7 +386,7 @@ public class FieldEnemyMimic : FieldEnemyBase
 		if (!BodySplitFromHead_)
 		{
 			//Move head/set to explode manually
-			SetHeadBack(-10f);
+			SetHeadBack(NormalHeadBackXDegrees_);
 			BeginDetonate();
 		}
 
@@ -423,7 +423,7 @@ public class FieldEnemyMimic : FieldEnemyBase
 		DeathSequenceCountdownToOrderEffect();
 
 		Vector3 deathRisePos = deathSequenceCauldron_.DeathSequencePoint_.position;
-		deathRisePos.y += 0.25f;
+		deathRisePos.y += CookingRiseOffset_;
 
 		Vector3 deathExplodeSinkPos = deathSequenceCauldron_.DeathSequencePoint_.position;
 		deathExplodeSinkPos.y += CookingSinkOffset_;
@@ -494,7 +494,7 @@ public class FieldEnemyMimic : FieldEnemyBase
 						deathSequenceRiseCount_ += 1;
 						// Second increment of the rise counter moves on to Sink; otherwise the
 						// state is set to Fall again.
-						if (deathSequenceRiseCount_ < 2)
+						if (deathSequenceRiseCount_ < TimesToRise_)
 						{
 							deathSequenceState_ = DeathSequenceState.Fall;
 						}
@@ -560,7 +560,7 @@ public class FieldEnemyMimic : FieldEnemyBase
 				// Swell runs only during the fast ticks: with 7 slow ticks, counter 7 and ActionT
 				// 0.5 give t2 = 0.5/7, about 0.07, and counter 13 near the end of its tick gives
 				// t2 close to 1, so scale climbs from 1.0 toward 1.3.
-				float t2 = (detonateActionTicksCounter_ - SlowTickCount_ + detonateAction_.ActionT_) / (float)(SlowTickCount_);
+				float t2 = (detonateActionTicksCounter_ - SlowTickCount_ + detonateAction_.ActionT_) / (float)(FastTickCount_);
 				float swelledScale = Mathf.Lerp(RapidTickStartScale_, RapidTickEndScale_, t2);
 				Utility.SetTransformUniformScale(this.transform, swelledScale);
 				//to use later in hide shrink animation

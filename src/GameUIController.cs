@@ -138,7 +138,7 @@ public class GameUIController : MonoBehaviour
 	protected Vector3[]							orderOutcomePanelResetPositions_ = new Vector3[ClawOrder.NumEnemyElems_];	
 	protected float[]							orderSuccessFailureTimers_ = new float[ClawOrder.NumEnemyElems_];
 	protected bool[]							orderSuccessFailureTimersRunning_ = new bool[ClawOrder.NumEnemyElems_];
-	protected static readonly Vector3			SuccessFailureSpriteStartScale_ = new Vector3(3.0f, 3.0f, 1.0f);
+	protected static readonly Vector3			SuccessFailureSpriteStartScale_ = new Vector3(SuccessFailureSpriteStartSize_, SuccessFailureSpriteStartSize_, 1.0f);
 	protected static readonly Vector3			SuccessFailureSpriteNormalScale_ = Vector3.one;
 	protected const float						SuccessFailureSpriteBringInDuration_ = 0.25f;
 	protected const float						SuccessFailureSpriteStartSize_ = 3.0f;
@@ -770,10 +770,10 @@ public class GameUIController : MonoBehaviour
 		// the fade ratio is negative too, so the ratio comes out positive.
 		slideOutDiff_ = slideOutMinAlphaFromY_ - slideOutMaxAlphaUntilY_;
 		
-		// Indices 1 and 3 are SlidingOut and SlidingIn. The array is static, so every instance
-		// shares these durations, and the last call here decides them.
-		ResetOrderStateDuration_[1] = resetSlideInOutDuration_;
-		ResetOrderStateDuration_[3] = resetSlideInOutDuration_;
+		// The array is static, so every instance shares these durations, and the last call here
+		// decides them.
+		ResetOrderStateDuration_[(int)ResetOrderState.SlidingOut] = resetSlideInOutDuration_;
+		ResetOrderStateDuration_[(int)ResetOrderState.SlidingIn] = resetSlideInOutDuration_;
 		
 		for(int i = 0; i < ClawOrder.NumEnemyElems_; ++i)
 		{

@@ -59,7 +59,7 @@ public class SpriteSoftener : MonoBehaviour {
 		
 		// First half runs from -ScaleFactor to +ScaleFactor, second half back again, each eased;
 		// for example ScaleFactor 0.1 swings scale between 0.9 and 1.1 times a base of one.
-		if( tweenPos < 0.5f )
+		if( tweenPos < _SoftInPropCum )
 		{
 			tweenPos *= 2;
 			tweenPos = TweenExt.EaseInOut(tweenPos, false);
@@ -67,7 +67,7 @@ public class SpriteSoftener : MonoBehaviour {
 		}
 		else
 		{
-			tweenPos = (tweenPos - 0.5f) * 2;
+			tweenPos = (tweenPos - _SoftInPropCum) * 2;
 			tweenPos = TweenExt.EaseInOut(tweenPos, false);
 			currentScale = TweenExt.OverrunLerp(_ScaleFactor, -_ScaleFactor, tweenPos);
 		}
