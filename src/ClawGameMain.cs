@@ -385,7 +385,6 @@ public class ClawGameMain : MonoBehaviour
 			{
 				// Time Out!
 				SoundManager.Instance.PlaySE( SoundManager.SEType.TimeOver, Vector3.zero, false );
-				ClawGameManager.StageClearStatus stageClearStatus = ClawGameManager.StageClearStatus.Incomplete;
 
 				RecalculateAndDisplayScore();
 				if( totalScore_ >= targetScore_ )
@@ -497,7 +496,6 @@ public class ClawGameMain : MonoBehaviour
 	{
 		bool ringedOut = false;
 		float wallLimit = FindStageWallLimit( direction );
-		int iDirection = (int) direction;
 		switch( direction )
 		{
 			case Defines.StageWall.Top:
@@ -984,14 +982,12 @@ public class ClawGameMain : MonoBehaviour
 		// --- COMPLETE DETERMINATION OF ENEMY TYPE HERE ---
 		// Choose based on weighted setup.
 		float sumSpawnRates = 0f;
-		int possibleEnemyCount = populatedOptions.Count;
 		foreach( FieldEnemyBase.EnemyType et in populatedOptions )
 		{
 			sumSpawnRates += sceneData_.SpawnRate_[ (int) et ];
 		}
 		
 		float[] probabilitySplit = new float[ (int) FieldEnemyBase.EnemyType.EnemyTypes ];
-		float percentCheck = 0f;
 		for( int j = 0; j < (int) FieldEnemyBase.EnemyType.EnemyTypes; j++ )
 		{
 			// For the types that spawn, Determine what %age of the whole does the spawn rate correspond to.
@@ -1007,7 +1003,6 @@ public class ClawGameMain : MonoBehaviour
 			{
 				probabilitySplit[ j ] = 0f;
 			}
-			percentCheck += probabilitySplit[ j ];
 		}
 		
 		

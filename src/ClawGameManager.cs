@@ -701,13 +701,11 @@ public class ClawGameManager : MonoBehaviour
 		repairKitCount_ = repairKitCount;
 		ClawSaveManager.SetSaveableType( ClawSaveManager.SaveableType.RepairKitCount, repairKitCount_ );
 
-		bool bestScoreUpdated = false;
-
 		menuController_.CachedFirstTimeUnlockedForStageClearedScreen( false );
 		stageClearRepairKitBonus_ = false;
 		if( StageClearStatus.Clear == stageClearStatus_ )
 		{
-			bestScoreUpdated = SetClearDataUpdateForCurrentStage( totalScore );
+			SetClearDataUpdateForCurrentStage( totalScore );
 			PluginsController.Instance_.AttemptToSubmitScoreToLeaderboard( lastStage_, totalScore );
 		}
 

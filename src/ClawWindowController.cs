@@ -768,7 +768,6 @@ public class ClawWindowController : MonoBehaviour {
 			break;
 		}
 
-		ClawStage.StageType lastStage = ClawGameManager.Instance_.LastStage_;
 		snsCommentLabel_.text = ConstructDefaultSNSComment();
 		snsLimitLabel_.text = Localization.Get("SNSCharacterLimit") + PluginsController.SNSCommentLengthLimit_.ToString();
 		loadScreenshot_.LoadScreenshot(PluginsController.Instance_.PathToSNSImage_);

@@ -438,14 +438,12 @@ public class FieldEnemyChubby : FieldEnemyBase
         }
 
         bool stateTimerExpired = false;
-        float stateTimerRatio = 0f;
         peekABooTimer_ += Time.fixedDeltaTime;
         if (peekABooTimer_ >= stateDuration)
         {
             peekABooTimer_ = stateDuration;
             stateTimerExpired = true;
         }
-        stateTimerRatio = peekABooTimer_ / stateDuration;
 
         if (stateTimerExpired)
         {
@@ -554,14 +552,12 @@ public class FieldEnemyChubby : FieldEnemyBase
         }
 
         bool stateTimerExpired = false;
-        float stateTimerRatio = 0f;
         rollingTimer_ += Time.fixedDeltaTime;
         if (rollingTimer_ >= stateDuration)
         {
             rollingTimer_ = stateDuration;
             stateTimerExpired = true;
         }
-        stateTimerRatio = rollingTimer_ / stateDuration;
 
         switch (rollingState_)
         {

@@ -427,7 +427,6 @@ public class FieldEnemyDecap : FieldEnemyBase
 		bool ringedOut = false;
 		float limit = FindStageWallLimit( direction );
 		
-		int directionID = (int)direction;
 		switch( direction )
 		{
 			case Defines.StageWall.Top :
